@@ -41,6 +41,7 @@ public class CollectInfoMenu : MonoBehaviour
 	
     void SelectItem(string which, bool on)
     {
+        ui.GetWidget("ReferenceList").Visible = false;
         var toggle = ui.GetWidget<Crucible.UI.Widgets.Toggle>(which + "Toggle");
         
         if (on && !toggle.State)
@@ -108,21 +109,26 @@ public class CollectInfoMenu : MonoBehaviour
             
             SelectItem("OSHAData", false); 
 
-            Hazard[] discoveries;
-            
-            if (!Game.TryPerformAction(PlayerActionType.CollectInfo, osha, out discoveries))
-            {
-                ModalManager.GenericPopup.Show("${Not_Enough_Energy/Popup_Title}",
-                                               "${Not_Enough_Energy/Popup_Text/Collect_Info}");
-            }
-            else if (discoveries.Length == 0)
-            {
-                ModalManager.GenericPopup.Show("${No_More_Hazards/Popup_Title}", "${No_More_Hazards/Popup_Text/Action}");
-            }
-            else
-            {
-                HazardDiscoveryPanel.Show(PlayerActionType.CollectInfo, osha, discoveries);
-            }
+            CollectInfoFrom(osha);
+        }
+    }
+
+    void CollectInfoFrom(HazardSource source)
+    {
+        Hazard[] discoveries;
+        
+        if (!Game.TryPerformAction(PlayerActionType.CollectInfo, source, out discoveries))
+        {
+            ModalManager.GenericPopup.Show("${Not_Enough_Energy/Popup_Title}",
+                                           "${Not_Enough_Energy/Popup_Text/Collect_Info}");
+        }
+        else if (discoveries.Length == 0)
+        {
+            ModalManager.GenericPopup.Show("${No_More_Hazards/Popup_Title}", "${No_More_Hazards/Popup_Text/Action}");
+        }
+        else
+        {
+            HazardDiscoveryPanel.Show(PlayerActionType.CollectInfo, source, discoveries);
         }
     }
 
@@ -138,5 +144,18 @@ public class CollectInfoMenu : MonoBehaviour
 
     void ShowReferenceList(string title, GameObject root)
     {
+        var documents = root.GetComponentsInChildren<HazardSource>();
+
+        ui.GetWidget("ReferenceListTitle").Text = title;
+        ui.Layout.ExpandWidgetTemplate("ReferenceItem", documents.Length);
+        for (int i = 0; i < documents.Length; i++)
+        {
+            var document = documents[i];
+            var item = ui.GetWidget<Crucible.UI.Widgets.Button>(string.Format("ReferenceItem[{0}]", i));
+            item.Text = document.Label;
+            item.LocalRect = item.LocalRect.WithOffset(0, i * (item.LocalRect.height + 4));
+            item.Clicked += () => CollectInfoFrom(document);
+        }
+        ui.GetWidget("ReferenceList").Visible = true;
     }
 }

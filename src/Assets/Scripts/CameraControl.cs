@@ -3,7 +3,6 @@ using Crucible;
 using Crucible.Extensions;
 using Crucible.Math;
 using Crucible.UI;
-using Crucible.UI.Resources;
 using Crucible.UI.Widgets;
 using UnityEngine;
 

@@ -310,6 +310,11 @@ public class StatusBar : MonoBehaviour
 		results.Show(false);
 	}
 
+	void EarnMoneyButton_Clicked()
+	{
+		GameObjectExtensions.FindObjectOfType<EarnMoneyPopup>().Show();
+	}
+
 	void SDSMinigame1_Clicked()
 	{
 	}

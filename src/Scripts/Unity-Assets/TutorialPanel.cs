@@ -467,7 +467,7 @@ public class TutorialPanel : MonoBehaviour
 		extraArrows.Clear();
 		arrow.Visible = false;
 
-		if(step.RelativePosition == TutorialOrientation.Center)
+		if(step.RelativePosition == TutorialOrientation.Centered)
 		{
 			frame.HAlign = Crucible.UI.HorizontalAlignment.Center;
 			frame.VAlign = Crucible.UI.VerticalAlignment.Middle;

@@ -7,6 +7,7 @@ using Crucible;
 using Crucible.Collections;
 using Crucible.Extensions;
 using Crucible.UI;
+using Widgets = Crucible.UI.Widgets;
 using Crucible.UI.Widgets;
 using Crucible.Localization;
 

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Crucible.UI;
+using Widgets = Crucible.UI.Widgets;
 using Crucible;
 using Crucible.Extensions;
 using Crucible.Localization;

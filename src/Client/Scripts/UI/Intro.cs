@@ -1,6 +1,7 @@
 using UnityEngine;
 using Crucible.Extensions;
 using Crucible.UI;
+using Widgets = Crucible.UI.Widgets;
 using Crucible.Localization;
 
 #pragma warning disable 0618

@@ -2,7 +2,6 @@ using Crucible;
 using Crucible.Extensions;
 using Crucible.UI;
 using Crucible.UI.Widgets;
-using Crucible.UI.Menus;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -30,6 +29,7 @@ using UnityEngine;
 		void Start()
 		{
 			Game = (Game)FindObjectOfType(typeof(Game));
+			Game.TurnStarted += OnNewTurn;
 			employeePicker = GetComponent<EmployeePicker>();
 			areaPicker = GetComponent<AreaPicker>();
 			equipmentPicker = GetComponent<EquipmentPicker>();

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Crucible.AI.Components;
-using Crucible.AI.Programs;
 using UnityEngine;
 
 using Crucible.Extensions;

@@ -1,0 +1,138 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+using Crucible.Collections;
+
+/// <summary>
+/// Plays whole games by itself in simulation mode, to help balance the numbers, and logs each game's outcome.
+/// </summary>
+public class Simulator : MonoBehaviour
+{
+    public Game Game;
+
+    /// <summary>
+    /// The number of games to play per simulation.
+    /// </summary>
+    public int Games = 3;
+
+    bool running;
+
+    /// <summary>
+    /// Plays the games, one turn a frame, then starts a fresh game for the player.
+    /// </summary>
+    public IEnumerator SimulateGame()
+    {
+        if (running)
+            yield break;
+
+        running = true;
+        Game.SimulationMode = true;
+
+        for (int n = 1; n <= Games; n++)
+        {
+            Game.Reset();
+            Game.BeginNextTurn();
+
+            while (true)
+            {
+                PerformActions();
+                MitigateHazards();
+                Game.EndTurn();
+
+                yield return null;
+
+                if (Game.Over)
+                    break;
+
+                Game.BeginNextTurn();
+            }
+
+            Debug.Log(string.Format(
+                "Simulation game {0}: {1} turns, cash {2}, {3} hazards found, {4} hazards fixed, {5} incidents",
+                n, Game.Turn, Game.Player.Cash,
+                Game.Log.RevealedHazards.Count(), Game.Log.MitigatedHazards.Count(), Game.Log.Incidents.Count()));
+        }
+
+        Game.SimulationMode = false;
+        running = false;
+
+        Game.Reset();
+        Game.BeginNextTurn();
+    }
+
+    /// <summary>
+    /// Acts on sources with hazards left to reveal while the hours last.
+    /// </summary>
+    void PerformActions()
+    {
+        // Pairs that revealed nothing (e.g. a hazard with no linked source) are not tried again this turn.
+        var fruitless = new HashSet<Pair<HazardSource, PlayerActionType>>();
+
+        while (true)
+        {
+            var next = Game.HazardSources
+                .SelectMany(s => s.AvailableHazards
+                    .Where(e => e != null && e.Actions != null)
+                    .SelectMany(e => e.Actions)
+                    .Distinct()
+                    .Where(a => CanPerform(a, s))
+                    .Select(a => new Pair<HazardSource, PlayerActionType>(s, a)))
+                .Where(p => !fruitless.Contains(p))
+                .Where(p => p.First.GetActionCost(p.Second) <= Game.Player.Energy)
+                .FirstOrDefault(p => p.First.GetRevealableHazards(p.Second).Any());
+
+            if (next == null)
+                return;
+
+            Hazard[] revealed;
+            if (!Game.TryPerformAction(next.Second, next.First, out revealed))
+                return;
+
+            if (!revealed.Any(h => h.Revealed))
+                fruitless.Add(next);
+        }
+    }
+
+    /// <summary>
+    /// True if the action can be performed on the source (the action needs the source to be of its kind).
+    /// </summary>
+    static bool CanPerform(PlayerActionType action, HazardSource source)
+    {
+        switch (action)
+        {
+            case PlayerActionType.VisualInspection:
+            case PlayerActionType.ObserveOperation:
+                return source.GetComponent<Equipment>() != null;
+            case PlayerActionType.InspectArea:
+                return source.GetComponent<Area>() != null;
+            case PlayerActionType.InvolveEmployee:
+                return source.GetComponent<Employee>() != null;
+            case PlayerActionType.ObserveArea:
+            case PlayerActionType.CollectInfo:
+                return true;
+            default:
+                return false;
+        }
+    }
+
+    /// <summary>
+    /// Fixes the revealed hazards with the cheapest control it can afford.
+    /// </summary>
+    void MitigateHazards()
+    {
+        foreach (var h in Game.Hazards.Where(x => x.Active && x.Revealed && !x.Mitigated).ToArray())
+        {
+            var control = new[] { h.PPEMitigation, h.AdministrativeMitigation, h.EngineeringMitigation, h.SubstitutionMitigation, h.GenericMitigation }
+                .Where(m => m != null && m.Available)
+                .Where(m => m.EnergyCost <= Game.Player.Energy && m.CashCost <= Game.Player.Cash)
+                .OrderBy(m => m.CashCost)
+                .ThenBy(m => m.EnergyCost)
+                .FirstOrDefault();
+
+            if (control != null)
+                Game.TryMitigateHazard(h, control);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// A condition's model state given by two sets of objects: one shows the normal state, the other the hazard.
+/// </summary>
+public class ModelStateSplitDriver : MonoBehaviour
+{
+    public GameObject[] NormalObjects;
+    public GameObject[] HazardObjects;
+
+    /// <summary>
+    /// Shows the hazard objects and hides the normal ones if hazard is true, the other way round otherwise.
+    /// </summary>
+    public void Apply(bool hazard)
+    {
+        if (NormalObjects != null)
+        {
+            foreach (var o in NormalObjects)
+            {
+                if (o != null)
+                    o.SetActive(!hazard);
+            }
+        }
+
+        if (HazardObjects != null)
+        {
+            foreach (var o in HazardObjects)
+            {
+                if (o != null)
+                    o.SetActive(hazard);
+            }
+        }
+    }
+}
