@@ -93,6 +93,15 @@ namespace Example
                     }
                     Drag(x, y);
                     return;
+                case "keys":
+                    if (words.Length != 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) ||
+                        !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+                    {
+                        Host.Print("usage: keys H V");
+                        return;
+                    }
+                    Keys(x, y);
+                    return;
                 case "frames":
                     int n;
                     if (!int.TryParse(rest, out n) || n < 0)
@@ -106,7 +115,7 @@ namespace Example
                     Load(rest);
                     return;
                 default:
-                    Host.Print("unknown command: " + words[0] + " (screen, click, slide, hover, pick, drag, frames, load, quit)");
+                    Host.Print("unknown command: " + words[0] + " (screen, click, slide, hover, pick, drag, keys, frames, load, quit)");
                     return;
             }
             Host.RunFrames(FramesPerCommand);
@@ -181,6 +190,11 @@ namespace Example
             {
                 line += " = " + ((HorizontalSlider)w).Value;
             }
+            var colour = ColourName(w.BGColor);
+            if (colour != null)
+            {
+                line += " (" + colour + ")";
+            }
             if (!w.Enabled)
             {
                 line += " (disabled)";
@@ -190,6 +204,20 @@ namespace Example
             {
                 Print(child, depth + 1);
             }
+        }
+
+        // A background the code colours to mark something (right or wrong, a meter's level): red, green or yellow.
+        static string ColourName(Color c)
+        {
+            if (c.a <= 0 || c.b > 0.5f)
+            {
+                return null;
+            }
+            if (c.r > 0.5f)
+            {
+                return c.g > 0.5f ? "yellow" : "red";
+            }
+            return c.g > 0.5f ? "green" : null;
         }
 
         // The label `screen` gives a widget: its name, or its type in brackets when it has none.
@@ -304,7 +332,22 @@ namespace Example
             Host.SetAxis("Mouse Y", 0);
             Host.ReleaseMouse(0);
             Host.RunFrames(FramesPerCommand);
+            PrintPan();
+        }
 
+        // Holds the arrow keys (the Horizontal and Vertical axes, -1 to 1) for a command's frames, and lets go.
+        static void Keys(float h, float v)
+        {
+            Host.SetAxis("Horizontal", h);
+            Host.SetAxis("Vertical", v);
+            Host.RunFrames(FramesPerCommand);
+            Host.SetAxis("Horizontal", 0);
+            Host.SetAxis("Vertical", 0);
+            PrintPan();
+        }
+
+        static void PrintPan()
+        {
             var camera = UnityEngine.Object.FindObjectOfType(typeof(CameraControl)) as CameraControl;
             if (camera != null)
             {

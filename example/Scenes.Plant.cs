@@ -157,6 +157,12 @@ namespace Example
             Reveals(controlBox, conveyorManual, Act.CollectInfo);
             Reveals(controlBox, maintenanceLog, Act.CollectInfo);
 
+            // nine hazards, so the tutorial's step that waits for nine found can be reached
+            var floorPlate = Haz(hazards, "shipping\\office", Hazard.HazardType.Fall, 1, 1, 0, office,
+                "A floor plate in the shipping office is loose.", handInjury, 1, null, 0);
+            floorPlate.GenericMitigation = Mit("Fasten the loose floor plate", 1, 0, 4);
+            Reveals(floorPlate, maintenanceLog, Act.CollectInfo);
+
             // ---------------------------------------------------------- camera
             var camera = CameraObj("Main Camera", new Vector3(0, 30, -20), new Vector3(55, 0, 0));
             var cameraControl = camera.gameObject.AddComponent<CameraControl>();
@@ -382,8 +388,9 @@ namespace Example
         }
 
         /// <summary>
-        /// The plant's tutorial: a welcome that hides the End Week button, a click on the press, a step that
-        /// waits for hours spent and shows the button again, and one that waits for a fix to be applied.
+        /// The plant's tutorial: a welcome that hides the End Week button, a click on the press (the camera
+        /// pans there), a step that waits for hours spent and shows the button again, one that waits for a
+        /// fix to be applied, and one that waits for nine hazards found.
         /// </summary>
         static TutorialStep PlantTutorial(Transform parent, GameObject statusBar, GameObject actionBar,
             GameObject hazardLog, GameObject press)
@@ -397,6 +404,10 @@ namespace Example
                 "Click the stamping press to see what you can do with it.");
             clickPress.HasContinue = false;
             clickPress.ObjectToClick = press;
+            // the camera pans to the stamping area as the step shows
+            var toStamping = clickPress.gameObject.AddComponent<CameraPan>();
+            toStamping.X = -5.6f;
+            toStamping.Y = 4.2f;
 
             var spend = Step(parent, "Step 3 Hours",
                 "Each action costs hours. When your hours are spent, end the week to earn cash and see what happened.");
@@ -411,9 +422,14 @@ namespace Example
             fix.WidgetsReferenced = Refs(Ref(actionBar, "ToggleBar"));
             fix.RelativePosition = TutorialOrientation.Right;
 
+            var found = Step(parent, "Step 5 Found",
+                "You have found most of the plant's hazards. Fix the worst ones before they hurt someone.");
+            found.ActivateOnHazardReveals = true;
+
             welcome.NextStep = clickPress;
             clickPress.NextStep = spend;
             spend.NextStep = fix;
+            fix.NextStep = found;
             return welcome;
         }
 

@@ -223,6 +223,7 @@ namespace Example
             Model(wholeCord, 0.05f);
             var frayedCord = Obj("Frayed Cord Model", root.transform);
             Model(frayedCord, 0.05f);
+            frayedCord.SetActive(false); // the model shows the whole cord unless the condition is a hazard
             split.NormalObjects = new[] { wholeCord };
             split.HazardObjects = new[] { frayedCord };
             var spill = Cond(conditions.transform, "Oil Spill", "Oil Puddle", false, true, true, false);

@@ -48,6 +48,18 @@ namespace Tests
             return Run("screen");
         }
 
+        /// <summary>The part of a screen that one interface shows.</summary>
+        public static string Section(string screen, string ui)
+        {
+            var start = screen.IndexOf("[" + ui + "]");
+            if (start < 0)
+            {
+                return string.Empty;
+            }
+            var end = screen.IndexOf("\n[", start + 1);
+            return end < 0 ? screen.Substring(start) : screen.Substring(start, end - start);
+        }
+
         public static T Find<T>() where T : UnityEngine.Object
         {
             return GameObjectExtensions.FindObjectOfType<T>();

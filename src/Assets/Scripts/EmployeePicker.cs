@@ -6,6 +6,7 @@ public class EmployeePicker : MonoBehaviour
     public Shader HighlightShader;
 
     private Employee[] employees;
+    private Game game;
 
     void Awake()
     {
@@ -17,6 +18,7 @@ public class EmployeePicker : MonoBehaviour
     {
         GameObject parent = GameObject.Find("Environment");
         this.employees = parent.GetComponentsInChildren<Employee>();
+        this.game = (Game)FindObjectOfType(typeof(Game));
 
         foreach (var e in this.employees)
         {
@@ -34,6 +36,9 @@ public class EmployeePicker : MonoBehaviour
     {
         foreach (var emp in this.employees)
         {
+            var hl = emp.GetComponent<Highlighter>();
+            hl.HighlightColor = game.Config.EmployeeHighlightColor;
+            hl.On = on;
             emp.enabled = true;
         }
     }

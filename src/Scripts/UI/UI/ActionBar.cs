@@ -102,6 +102,7 @@ using UnityEngine;
 			if (!Game.TryInvestigateIncident(i))
 			{
 				ModalManager.GenericPopup.Show("${Not_Enough_Energy/Popup_Title}", "${Not_Enough_Energy/Popup_Text/Investigate}");
+				return;
 			}
 			if (i.CurrentRevealedHazards.Count() == 0)
 			{
