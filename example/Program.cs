@@ -186,6 +186,10 @@ namespace Example
             {
                 line += ((Toggle)w).State ? " [x]" : " [ ]";
             }
+            if (w is Image && ((Image)w).Texture != null)
+            {
+                line += " <" + ((Image)w).Texture.name + ">";
+            }
             if (w is HorizontalSlider)
             {
                 line += " = " + ((HorizontalSlider)w).Value;

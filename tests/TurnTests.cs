@@ -183,6 +183,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AnIncidentFallsOnlyOnAHazardWithAChance()
+        {
+            var s = Plant();
+            var game = s.Game;
+            var charger = Find(s, Type.Fire); // severity Low, listed before other Low hazards with no chance
+            charger.Probability = 0.2f;
+            game.Config.FirstIncidentTurn = 1;
+
+            for (var turn = 0; turn < 30; turn++)
+            {
+                game.Player.EmployeeEngagement = 50;
+                game.EndTurn();
+                game.Player.EmployeeEngagement = 50;
+                game.BeginNextTurn();
+            }
+            Assert.NotEmpty(game.IncidentsOccurred);
+            Assert.All(game.IncidentsOccurred, i => Assert.Same(charger, i.Cause));
+        }
+
+        [Fact]
         public void ManagementFailureTiersAndItsEnd()
         {
             var s = Plant();

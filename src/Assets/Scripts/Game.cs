@@ -845,6 +845,7 @@ public class Game : MonoBehaviour
                 incidentsremaining--;
                 continue;
             }
+            roll -= nothappen;
 
             Hazard choosen_hazard = null;
             var possible_hazards = all_hazards_to_spawn;
