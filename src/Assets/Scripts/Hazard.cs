@@ -124,14 +124,9 @@ public class Hazard : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        var game = GameObjectExtensions.FindObjectOfType<Game>();
-        if (game == null || game.Config == null)
-            return;
+        var scale = GameObjectExtensions.FindObjectOfType<Game>().Config.MitigationCostScale;
 
-        var scale = game.Config.MitigationCostScale;
-
-        var controls = new[] { PPEMitigation, AdministrativeMitigation, EngineeringMitigation, SubstitutionMitigation, GenericMitigation };
-        foreach (var m in controls.Where(m => m != null).Distinct())
+        foreach (var m in new[] { PPEMitigation, AdministrativeMitigation, EngineeringMitigation, SubstitutionMitigation, GenericMitigation })
         {
             m.CashCost *= scale;
         }

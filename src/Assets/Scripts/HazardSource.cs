@@ -35,7 +35,7 @@ public class HazardSource : MonoBehaviour
     /// </summary>
     public IEnumerable<Hazard> Hazards
     {
-        get { return AvailableHazards.Where(e => e != null && e.Hazard != null).Select(e => e.Hazard); }
+        get { return AvailableHazards.Select(e => e.Hazard); }
     }
 
     /// <summary>
@@ -43,11 +43,10 @@ public class HazardSource : MonoBehaviour
     /// </summary>
     public IEnumerable<Hazard> GetRevealableHazards(PlayerActionType action)
     {
-        var game = GameObjectExtensions.FindObjectOfType<Game>();
-        var phase = game != null ? game.ActivePhase : 0;
+        var phase = GameObjectExtensions.FindObjectOfType<Game>().ActivePhase;
 
         return AvailableHazards
-            .Where(e => e != null && e.Hazard != null && e.Actions != null && e.Actions.Contains(action))
+            .Where(e => e.Actions.Contains(action))
             .Select(e => e.Hazard)
             .Where(h => h.Active && !h.Revealed && h.Phase == phase);
     }

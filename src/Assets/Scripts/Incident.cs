@@ -72,20 +72,15 @@ public class Incident : MonoBehaviour
     /// </summary>
     public void AdvanceInvestigationLevel()
     {
-        if (investigationLevel <= ResultCount)
+        if (investigationLevel <= InvestigationResults.Length)
             investigationLevel++;
-    }
-
-    int ResultCount
-    {
-        get { return InvestigationResults != null ? InvestigationResults.Length : 0; }
     }
 
     InvestigationResult CurrentResult
     {
         get
         {
-            if (investigationLevel < 1 || investigationLevel > ResultCount)
+            if (investigationLevel < 1 || investigationLevel > InvestigationResults.Length)
                 return null;
             return InvestigationResults[investigationLevel - 1];
         }
@@ -96,7 +91,7 @@ public class Incident : MonoBehaviour
     /// </summary>
     bool LevelLeft
     {
-        get { return investigationLevel < ResultCount; }
+        get { return investigationLevel < InvestigationResults.Length; }
     }
 
     /// <summary>
@@ -107,7 +102,7 @@ public class Incident : MonoBehaviour
         get
         {
             var result = CurrentResult;
-            return result != null && result.Explanation != null ? result.Explanation : string.Empty;
+            return result != null ? result.Explanation : string.Empty;
         }
     }
 
@@ -119,9 +114,7 @@ public class Incident : MonoBehaviour
         get
         {
             var result = CurrentResult;
-            if (result == null || result.RevealedHazards == null)
-                return new Hazard[0];
-            return result.RevealedHazards.Where(h => h != null);
+            return result != null ? result.RevealedHazards : new Hazard[0];
         }
     }
 
@@ -135,11 +128,7 @@ public class Incident : MonoBehaviour
             if (!LevelLeft)
                 return 0;
 
-            var costs = GameObjectExtensions.FindObjectOfType<Game>().Config.IncidentInvestigationCosts;
-            if (costs == null || costs.Length == 0)
-                return 0;
-
-            return costs[Mathf.Min(investigationLevel, costs.Length - 1)];
+            return GameObjectExtensions.FindObjectOfType<Game>().Config.IncidentInvestigationCosts[investigationLevel];
         }
     }
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -67,31 +66,18 @@ public class Simulator : MonoBehaviour
     /// </summary>
     void PerformActions()
     {
-        // Pairs that revealed nothing (e.g. a hazard with no linked source) are not tried again this turn.
-        var fruitless = new HashSet<Pair<HazardSource, PlayerActionType>>();
-
         while (true)
         {
             var next = Game.HazardSources
-                .SelectMany(s => s.AvailableHazards
-                    .Where(e => e != null && e.Actions != null)
-                    .SelectMany(e => e.Actions)
-                    .Distinct()
+                .SelectMany(s => s.AvailableHazards.SelectMany(e => e.Actions).Distinct()
                     .Where(a => CanPerform(a, s))
                     .Select(a => new Pair<HazardSource, PlayerActionType>(s, a)))
-                .Where(p => !fruitless.Contains(p))
-                .Where(p => p.First.GetActionCost(p.Second) <= Game.Player.Energy)
-                .FirstOrDefault(p => p.First.GetRevealableHazards(p.Second).Any());
-
-            if (next == null)
-                return;
+                .FirstOrDefault(p => p.First.GetActionCost(p.Second) <= Game.Player.Energy &&
+                                     p.First.GetRevealableHazards(p.Second).Any());
 
             Hazard[] revealed;
-            if (!Game.TryPerformAction(next.Second, next.First, out revealed))
+            if (next == null || !Game.TryPerformAction(next.Second, next.First, out revealed))
                 return;
-
-            if (!revealed.Any(h => h.Revealed))
-                fruitless.Add(next);
         }
     }
 
@@ -125,7 +111,7 @@ public class Simulator : MonoBehaviour
         foreach (var h in Game.Hazards.Where(x => x.Active && x.Revealed && !x.Mitigated).ToArray())
         {
             var control = new[] { h.PPEMitigation, h.AdministrativeMitigation, h.EngineeringMitigation, h.SubstitutionMitigation, h.GenericMitigation }
-                .Where(m => m != null && m.Available)
+                .Where(m => m.Available)
                 .Where(m => m.EnergyCost <= Game.Player.Energy && m.CashCost <= Game.Player.Cash)
                 .OrderBy(m => m.CashCost)
                 .ThenBy(m => m.EnergyCost)

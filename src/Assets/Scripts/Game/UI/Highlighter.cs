@@ -92,9 +92,9 @@ public class Highlighter : MonoBehaviour
 
 	IEnumerable<Renderer> renderers()
 	{
-		if (Targets == null || Targets.Length == 0)
+		if (Targets.Length == 0)
 			return GetComponentsInChildren<Renderer>();
 
-		return Targets.Where(t => t != null).SelectMany(t => t.GetComponentsInChildren<Renderer>());
+		return Targets.SelectMany(t => t.GetComponentsInChildren<Renderer>());
 	}
 }

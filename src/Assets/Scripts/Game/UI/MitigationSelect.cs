@@ -36,7 +36,7 @@ public class MitigationSelect : MonoBehaviour
 			new Pair<string, Hazard.MitigationData>("Engineering", hazard.EngineeringMitigation),
 			new Pair<string, Hazard.MitigationData>("Substitution", hazard.SubstitutionMitigation),
 			new Pair<string, Hazard.MitigationData>("Fix", hazard.GenericMitigation)
-		}.Where(p => p.Second != null && p.Second.Available).ToArray();
+		}.Where(p => p.Second.Available).ToArray();
 
 		ui.Layout.ExpandWidgetTemplate("Control", controls.Length);
 

@@ -13,22 +13,10 @@ public class ModelStateSplitDriver : MonoBehaviour
     /// </summary>
     public void Apply(bool hazard)
     {
-        if (NormalObjects != null)
-        {
-            foreach (var o in NormalObjects)
-            {
-                if (o != null)
-                    o.SetActive(!hazard);
-            }
-        }
+        foreach (var o in NormalObjects)
+            o.SetActive(!hazard);
 
-        if (HazardObjects != null)
-        {
-            foreach (var o in HazardObjects)
-            {
-                if (o != null)
-                    o.SetActive(hazard);
-            }
-        }
+        foreach (var o in HazardObjects)
+            o.SetActive(hazard);
     }
 }

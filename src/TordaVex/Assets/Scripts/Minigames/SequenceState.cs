@@ -10,22 +10,13 @@ public class SequenceState : MonoBehaviour
 
     public void Apply(bool on)
     {
-        if (Target == null || Clip == null)
-            return;
-
-        var animation = Target.animation;
-
         if (on)
         {
-            if (animation != null)
-                animation.Play(Clip.name);
-            else
-                Target.SampleAnimation(Clip, Clip.length);
+            Target.animation.Play(Clip.name);
         }
         else
         {
-            if (animation != null)
-                animation.Stop();
+            Target.animation.Stop();
             Target.SampleAnimation(Clip, 0);
         }
     }
