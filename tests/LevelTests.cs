@@ -182,8 +182,12 @@ namespace Tests
             Assert.Equal(10, Regex.Matches(s.Screen(), @"ChecklistItem\[\d\]: ").Count);
 
             // three conditions that change the model's state, all wanted: one of them stays
-            byName["Missing Guard"].gameObject.AddComponent<SequenceState>();
-            byName["Blocked Exit"].gameObject.AddComponent<SequenceState>();
+            foreach (var name in new[] { "Missing Guard", "Blocked Exit" })
+            {
+                var state = byName[name].gameObject.AddComponent<SequenceState>();
+                state.Target = byName["Oil Spill"].GetComponent<SequenceState>().Target;
+                state.Clip = new AnimationClip(name, 1);
+            }
             minigame.MaxHazards = 6;
             minigame.Start();
             var active = Conditions().Where(c => c.Active).ToList();

@@ -11,10 +11,6 @@ namespace Crucible.Collections
         public A First { get; set; }
         public B Second { get; set; }
 
-        public Pair()
-        {
-        }
-
         public Pair(A first, B second)
         {
             First = first;
@@ -45,10 +41,6 @@ namespace Crucible.Collections
     /// <summary>Two values of one type; also enumerates them (First, then Second).</summary>
     public class Pair<T> : Pair<T, T>, IEnumerable<T>
     {
-        public Pair()
-        {
-        }
-
         public Pair(T first, T second)
             : base(first, second)
         {

@@ -30,12 +30,6 @@ namespace Crucible
             runner.StartCoroutine(Run());
         }
 
-        /// <summary>True until the coroutine has ended, was stopped, or its level is gone.</summary>
-        public bool Running
-        {
-            get { return running && runner != null; }
-        }
-
         public void Stop()
         {
             running = false;

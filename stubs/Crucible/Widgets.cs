@@ -14,14 +14,12 @@ namespace Crucible.UI
     {
         Left,
         Center,
-        Right,
     }
 
     public enum VerticalAlignment
     {
         Top,
         Middle,
-        Bottom,
     }
 
     /// <summary>

@@ -1,5 +1,5 @@
 // Stand-in for Unity 4's engine (UnityEngine): the assets, as blank placeholders that carry a name and the few
-// settings the scripts read (Texture, Texture2D, AudioClip, AnimationClip, Material, Shader, Mesh).
+// settings the scripts read (Texture, AudioClip, AnimationClip, Material, Shader, Mesh).
 namespace UnityEngine
 {
     public class Texture : Object
@@ -17,40 +17,16 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-
-        public Texture2D(string name)
-            : base(name)
-        {
-        }
-    }
-
     public sealed class AudioClip : Object
     {
-        public AudioClip()
-        {
-        }
-
         public AudioClip(string name)
         {
             this.name = name;
         }
-
-        public float length { get; set; }
     }
 
     public sealed class AnimationClip : Object
     {
-        public AnimationClip()
-        {
-        }
-
         /// <summary>A clip of that name; the host sets its length in seconds (the scripts time sequences by it).</summary>
         public AnimationClip(string name, float length = 0)
         {
@@ -63,18 +39,9 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public Shader()
-        {
-        }
-
         public Shader(string name)
         {
             this.name = name;
-        }
-
-        public static Shader Find(string name)
-        {
-            return new Shader(name);
         }
 
         public static void WarmupAllShaders()

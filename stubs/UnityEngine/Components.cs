@@ -39,25 +39,13 @@ namespace UnityEngine
             }
         }
 
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component[] GetComponents(Type type) => owner.GetComponents(type);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public Component GetComponentInChildren(Type type) => owner.GetComponentInChildren(type);
-        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => owner.GetComponentsInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
-
-        public void SendMessage(string methodName) => owner.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
-        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => owner.SendMessage(methodName, value, options);
 
         public AudioSource audio => owner.audio;
         public Renderer renderer => owner.renderer;
-        public Animation animation => owner.animation;
         public Collider collider => owner.collider;
-        public Camera camera => owner.camera;
     }
 
     public class Behaviour : Component
@@ -133,27 +121,6 @@ namespace UnityEngine
             Scene.Coroutines.Add(co);
             co.Step();
             return co;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in Scene.Coroutines.Where(c => c.owner == this))
-            {
-                co.done = true;
-            }
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -288,8 +255,6 @@ namespace UnityEngine
             Scene.RefreshTree(gameObject);
         }
 
-        public Transform root => parentTransform is null ? this : parentTransform.root;
-
         public Vector3 localPosition
         {
             get { return localPos; }
@@ -322,22 +287,6 @@ namespace UnityEngine
             set { localRot = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRot.eulerAngles; }
-            set { localRot = Quaternion.Euler(value); }
-        }
-
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-
         public Vector3 TransformPoint(Vector3 p)
         {
             return position + rotation * Vector3.Scale(lossyScale, p);
@@ -356,8 +305,6 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-
-        public int childCount => children.Count;
 
         public Transform GetChild(int index)
         {
@@ -387,11 +334,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
-        public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-
         /// <summary>Prints "sound: (clip name)".</summary>
         public void PlayOneShot(AudioClip clip, float volumeScale = 1)
         {
@@ -399,20 +341,6 @@ namespace UnityEngine
             {
                 Host.Print("sound: " + clip.name);
             }
-        }
-
-        public void Play()
-        {
-            if (clip != null)
-            {
-                isPlaying = true;
-                Host.Print("sound: " + clip.name);
-            }
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 
@@ -423,25 +351,10 @@ namespace UnityEngine
         [NonSerialized]
         private bool instanced;
 
-        public bool enabled { get; set; } = true;
-
-        public Material sharedMaterial
-        {
-            get { return shared.Length > 0 ? shared[0] : null; }
-            set { sharedMaterials = new[] { value }; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])shared.Clone(); }
-            set { shared = (Material[])value.Clone(); instanced = false; }
-        }
-
         /// <summary>As Unity: the renderer's own copy of its first material (made on first use).</summary>
         public Material material
         {
             get { return materials.FirstOrDefault(); }
-            set { sharedMaterial = value; instanced = true; }
         }
 
         public Material[] materials
@@ -454,11 +367,6 @@ namespace UnityEngine
                     shared = shared.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray();
                 }
                 return (Material[])shared.Clone();
-            }
-            set
-            {
-                sharedMaterials = value;
-                instanced = true;
             }
         }
     }
@@ -485,20 +393,11 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
     }
 
     public class Camera : Behaviour
     {
         public float fov { get; set; } = 60;
-
-        public float fieldOfView
-        {
-            get { return fov; }
-            set { fov = value; }
-        }
-
-        public static Camera main => Object.FindObjectOfType<Camera>();
 
         /// <summary>A plain perspective projection onto the 1024x768 screen (origin bottom-left; z = depth).</summary>
         public Vector3 WorldToScreenPoint(Vector3 p)
@@ -518,10 +417,6 @@ namespace UnityEngine
         [NonSerialized]
         private readonly HashSet<string> playing = new HashSet<string>();
 
-        public AnimationClip clip { get; set; }
-
-        public bool isPlaying => playing.Count > 0;
-
         /// <summary>Prints "animation: (name)" when the clip was not playing already.</summary>
         public bool Play(string animation)
         {
@@ -534,31 +429,12 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Play()
-        {
-            return clip != null && Play(clip.name);
-        }
-
-        public bool IsPlaying(string name)
-        {
-            return playing.Contains(name);
-        }
-
         public void Stop()
         {
             playing.Clear();
         }
 
-        public void Stop(string name)
-        {
-            playing.Remove(name);
-        }
-
         public void Rewind()
-        {
-        }
-
-        public void Rewind(string name)
         {
         }
     }
@@ -566,17 +442,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float startDelay { get; set; }
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
 
         public void Clear()
         {

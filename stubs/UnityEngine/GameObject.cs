@@ -16,26 +16,12 @@ namespace UnityEngine
         private readonly Transform ownTransform;
         private bool activeFlag = true;
 
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
             ownTransform = new Transform();
             ownTransform.Attach(this);
             Scene.Objects.Add(this);
-        }
-
-        public GameObject(string name, params Type[] components)
-            : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         public Transform transform => ownTransform;
@@ -158,16 +144,6 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, SendMessageOptions options)
         {
             SendMessage(methodName, null, options);
@@ -221,7 +197,6 @@ namespace UnityEngine
         public Renderer renderer => GetComponent<Renderer>();
         public Animation animation => GetComponent<Animation>();
         public Collider collider => GetComponent<Collider>();
-        public Camera camera => GetComponent<Camera>();
 
         /// <summary>Samples the clip on this object: there is no animated pose here, so it does nothing.</summary>
         public void SampleAnimation(AnimationClip clip, float time)

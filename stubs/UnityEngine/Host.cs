@@ -3,7 +3,6 @@
 // loop on request, feeds the mouse and axes, and says where printed lines (sound:, open:, animation:, log:) go.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -20,14 +19,8 @@ namespace UnityEngine
         /// <summary>Application.isEditor.</summary>
         public static bool IsEditor { get; set; }
 
-        /// <summary>True while a level's build function runs (new behaviours wait for its end to wake).</summary>
-        public static bool Building => Scene.Building;
-
         /// <summary>Every object of the scene, roots and children, in creation order.</summary>
         public static IEnumerable<GameObject> AllObjects => Scene.Objects.ToArray();
-
-        /// <summary>The registered level names, in index order.</summary>
-        public static IEnumerable<string> LevelNames => levels.Select(l => l.Key).ToArray();
 
         /// <summary>Registers a level; its index is the registration order (registering a name again replaces
         /// its build function and keeps its index).</summary>

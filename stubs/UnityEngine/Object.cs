@@ -30,11 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Destroy(obj);
-        }
-
         /// <summary>A copy of the object; a GameObject (or a component's GameObject) is copied whole.</summary>
         public static Object Instantiate(Object original)
         {
@@ -43,18 +38,6 @@ namespace UnityEngine
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             return Scene.Instantiate(original);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object copy = Instantiate(original);
-            GameObject go = copy as GameObject ?? (copy as Component)?.gameObject;
-            if (go != null)
-            {
-                go.transform.position = position;
-                go.transform.rotation = rotation;
-            }
-            return copy;
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -76,11 +59,6 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type)
         {
             return Scene.FindObjects(type).ToArray();
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Scene.FindObjects(typeof(T)).Cast<T>().ToArray();
         }
 
         internal Object ShallowCopy()
@@ -163,43 +141,15 @@ namespace UnityEngine
             m_Type0 = requiredComponent;
         }
 
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
-
         internal IEnumerable<Type> Types
         {
             get { return new[] { m_Type0, m_Type1, m_Type2 }.Where(t => t != null); }
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
-    {
-    }
-
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSave = 4,
-        NotEditable = 8,
         HideAndDontSave = 13
     }
 

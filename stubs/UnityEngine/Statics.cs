@@ -75,11 +75,6 @@ namespace UnityEngine
             Host.Print("log: " + message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Host.Print("warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Host.Print("error: " + message);
@@ -88,15 +83,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
-        OSXWebPlayer = 3,
-        OSXDashboardPlayer = 4,
-        WindowsWebPlayer = 5,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
         LinuxPlayer = 13
     }
 
@@ -104,7 +91,6 @@ namespace UnityEngine
     {
         public static int loadedLevel => Host.loadedLevel;
         public static string loadedLevelName => Host.loadedLevelName;
-        public static int levelCount => Host.levels.Count;
         public static bool isEditor => Host.IsEditor;
         public static bool isWebPlayer => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
@@ -122,25 +108,9 @@ namespace UnityEngine
             Host.pendingLevel = index;
         }
 
-        public static void LoadLevel(string name)
-        {
-            int index = Host.levels.FindIndex(l => l.Key == name);
-            if (index < 0)
-            {
-                Debug.LogError("Level '" + name + "' couldn't be loaded: it is not registered.");
-                return;
-            }
-            Host.pendingLevel = index;
-        }
-
         public static float GetStreamProgressForLevel(string levelName)
         {
             return Host.levels.Exists(l => l.Key == levelName) ? 1 : 0;
-        }
-
-        public static float GetStreamProgressForLevel(int levelIndex)
-        {
-            return levelIndex >= 0 && levelIndex < Host.levels.Count ? 1 : 0;
         }
 
         /// <summary>Prints "open: (url)".</summary>
@@ -204,17 +174,11 @@ namespace UnityEngine
             }
             return asset;
         }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
-        }
     }
 
     /// <summary>There is no renderer: every call does nothing.</summary>
     public static class GL
     {
-        public const int TRIANGLES = 4;
         public const int TRIANGLE_STRIP = 5;
         public const int QUADS = 7;
         public const int LINES = 1;
@@ -231,31 +195,7 @@ namespace UnityEngine
         {
         }
 
-        public static void Vertex(Vector3 v)
-        {
-        }
-
         public static void Color(Color c)
-        {
-        }
-
-        public static void PushMatrix()
-        {
-        }
-
-        public static void PopMatrix()
-        {
-        }
-
-        public static void LoadPixelMatrix()
-        {
-        }
-
-        public static void LoadPixelMatrix(float left, float right, float bottom, float top)
-        {
-        }
-
-        public static void LoadOrtho()
         {
         }
     }
