@@ -85,22 +85,16 @@ namespace Example
                     Pick(Pickable(rest));
                     break;
                 case "drag":
-                    if (words.Length != 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) ||
-                        !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+                    if (TwoNumbers(words, "usage: drag DX DY", out x, out y))
                     {
-                        Host.Print("usage: drag DX DY");
-                        return;
+                        Drag(x, y);
                     }
-                    Drag(x, y);
                     return;
                 case "keys":
-                    if (words.Length != 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) ||
-                        !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+                    if (TwoNumbers(words, "usage: keys H V", out x, out y))
                     {
-                        Host.Print("usage: keys H V");
-                        return;
+                        Keys(x, y);
                     }
-                    Keys(x, y);
                     return;
                 case "frames":
                     int n;
@@ -119,6 +113,20 @@ namespace Example
                     return;
             }
             Host.RunFrames(FramesPerCommand);
+        }
+
+        // The command's two numbers, or its usage printed.
+        static bool TwoNumbers(string[] words, string usage, out float x, out float y)
+        {
+            y = 0;
+            if (words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) &&
+                float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+            {
+                return true;
+            }
+            x = 0;
+            Host.Print(usage);
+            return false;
         }
 
         static void Load(string level)

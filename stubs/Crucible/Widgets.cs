@@ -31,15 +31,6 @@ namespace Crucible.UI
     {
         private string widgetName = "";
         private string text = "";
-        private bool visible = true;
-        private bool enabled = true;
-        private Rect localRect;
-        private Color fgColor = new Color(1, 1, 1, 1);
-        private Color bgColor = new Color(0, 0, 0, 0);
-        private string style = "";
-        private string layer = "";
-        private HorizontalAlignment hAlign;
-        private VerticalAlignment vAlign;
 
         // Per-instance state that clones never share.
         private Widget parent;
@@ -71,23 +62,11 @@ namespace Crucible.UI
             get { return Localizer.Translate(text) ?? ""; }
         }
 
-        public bool Visible
-        {
-            get { return visible; }
-            set { visible = value; }
-        }
+        public bool Visible { get; set; } = true;
 
-        public bool Enabled
-        {
-            get { return enabled; }
-            set { enabled = value; }
-        }
+        public bool Enabled { get; set; } = true;
 
-        public Rect LocalRect
-        {
-            get { return localRect; }
-            set { localRect = value; }
-        }
+        public Rect LocalRect { get; set; }
 
         /// <summary>The rect on screen: the parent's screen position plus the local rect.</summary>
         public Rect ScreenRect
@@ -96,48 +75,24 @@ namespace Crucible.UI
             {
                 if (parent == null)
                 {
-                    return localRect;
+                    return LocalRect;
                 }
                 Rect p = parent.ScreenRect;
-                return new Rect(p.x + localRect.x, p.y + localRect.y, localRect.width, localRect.height);
+                return new Rect(p.x + LocalRect.x, p.y + LocalRect.y, LocalRect.width, LocalRect.height);
             }
         }
 
-        public Color FGColor
-        {
-            get { return fgColor; }
-            set { fgColor = value; }
-        }
+        public Color FGColor { get; set; } = new Color(1, 1, 1, 1);
 
-        public Color BGColor
-        {
-            get { return bgColor; }
-            set { bgColor = value; }
-        }
+        public Color BGColor { get; set; } = new Color(0, 0, 0, 0);
 
-        public string Style
-        {
-            get { return style; }
-            set { style = value; }
-        }
+        public string Style { get; set; } = "";
 
-        public string Layer
-        {
-            get { return layer; }
-            set { layer = value; }
-        }
+        public string Layer { get; set; } = "";
 
-        public HorizontalAlignment HAlign
-        {
-            get { return hAlign; }
-            set { hAlign = value; }
-        }
+        public HorizontalAlignment HAlign { get; set; }
 
-        public VerticalAlignment VAlign
-        {
-            get { return vAlign; }
-            set { vAlign = value; }
-        }
+        public VerticalAlignment VAlign { get; set; }
 
         public Widget Parent
         {
@@ -267,7 +222,7 @@ namespace Crucible.UI
         public void ExpandDown<T>(IEnumerable<T> items, float spacing, Action<Widget, T, IDictionary<string, Widget>> fill)
         {
             var list = items == null ? new List<T>() : items.ToList();
-            var clones = Expand(list.Count, localRect.height + spacing);
+            var clones = Expand(list.Count, LocalRect.height + spacing);
             var templateDescendents = Descendents.ToList();
             for (int i = 0; i < clones.Count; i++)
             {
@@ -311,7 +266,7 @@ namespace Crucible.UI
                     d.Name = d.Name + suffix;
                 }
                 clone.Visible = true;
-                clone.LocalRect = new Rect(localRect.x, localRect.y + i * step, localRect.width, localRect.height);
+                clone.LocalRect = new Rect(LocalRect.x, LocalRect.y + i * step, LocalRect.width, LocalRect.height);
                 InsertSibling(i + 1, clone);
                 expandedClones.Add(clone);
             }
@@ -383,7 +338,7 @@ namespace Crucible.UI
             {
                 for (var w = this; w != null; w = w.parent)
                 {
-                    if (!w.visible)
+                    if (!w.Visible)
                     {
                         return false;
                     }
@@ -548,28 +503,18 @@ namespace Crucible.UI.Widgets
     public class HorizontalSlider : Widget
     {
         private float value;
-        private float minValue;
-        private float maxValue = 1;
 
         public event Action<float> Changed;
 
-        public float MinValue
-        {
-            get { return minValue; }
-            set { minValue = value; }
-        }
+        public float MinValue { get; set; }
 
-        public float MaxValue
-        {
-            get { return maxValue; }
-            set { maxValue = value; }
-        }
+        public float MaxValue { get; set; } = 1;
 
         /// <summary>Setting clamps to [MinValue, MaxValue] and raises nothing.</summary>
         public float Value
         {
             get { return value; }
-            set { this.value = Mathf.Clamp(value, minValue, maxValue); }
+            set { this.value = Mathf.Clamp(value, MinValue, MaxValue); }
         }
 
         /// <summary>The player moves the slider: sets Value, raises Changed and Name_Changed(float).</summary>

@@ -214,9 +214,6 @@ namespace UnityEngine
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
-        private Vector3 localPos = Vector3.zero;
-        private Quaternion localRot = Quaternion.identity;
-        private Vector3 localScl = Vector3.one;
 
         internal Transform()
         {
@@ -255,36 +252,24 @@ namespace UnityEngine
             Scene.RefreshTree(gameObject);
         }
 
-        public Vector3 localPosition
-        {
-            get { return localPos; }
-            set { localPos = value; }
-        }
+        public Vector3 localPosition { get; set; } = Vector3.zero;
 
-        public Quaternion localRotation
-        {
-            get { return localRot; }
-            set { localRot = value; }
-        }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Vector3 localScale
-        {
-            get { return localScl; }
-            set { localScl = value; }
-        }
+        public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Vector3 lossyScale => parentTransform is null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
+        public Vector3 lossyScale => parentTransform is null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
         public Vector3 position
         {
-            get { return parentTransform is null ? localPos : parentTransform.TransformPoint(localPos); }
-            set { localPos = parentTransform is null ? value : parentTransform.InverseTransformPoint(value); }
+            get { return parentTransform is null ? localPosition : parentTransform.TransformPoint(localPosition); }
+            set { localPosition = parentTransform is null ? value : parentTransform.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
         {
-            get { return parentTransform is null ? localRot : parentTransform.rotation * localRot; }
-            set { localRot = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+            get { return parentTransform is null ? localRotation : parentTransform.rotation * localRotation; }
+            set { localRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
         public Vector3 TransformPoint(Vector3 p)
