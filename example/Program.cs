@@ -105,11 +105,19 @@ namespace Example
                     }
                     Host.RunFrames(n);
                     return;
+                case "send":
+                    if (words.Length < 3)
+                    {
+                        Host.Print("usage: send OBJECT MESSAGE");
+                        return;
+                    }
+                    Send(string.Join(" ", words.Skip(1).Take(words.Length - 2)), words[words.Length - 1]);
+                    break;
                 case "load":
                     Load(rest);
                     return;
                 default:
-                    Host.Print("unknown command: " + words[0] + " (screen, click, slide, hover, pick, drag, keys, frames, load, quit)");
+                    Host.Print("unknown command: " + words[0] + " (screen, click, slide, hover, pick, drag, keys, frames, send, load, quit)");
                     return;
             }
             Host.RunFrames(FramesPerCommand);
@@ -263,7 +271,13 @@ namespace Example
             var widget = Find(name);
             if (widget is Button)
             {
+                // as a real click: the mouse goes down on the widget's centre for a frame, then the button takes it
+                var centre = widget.ScreenRect.center;
+                Host.SetMousePosition(new Vector2(centre.x, UnityEngine.Screen.height - centre.y));
+                Host.PressMouse(0);
+                Host.RunFrames(1);
                 ((Button)widget).Click();
+                Host.ReleaseMouse(0);
             }
             else if (widget != null)
             {
@@ -282,6 +296,18 @@ namespace Example
             {
                 Host.Print(name + " is not a slider");
             }
+        }
+
+        // What the web page that hosts the player sends: the message to the named object.
+        static void Send(string name, string message)
+        {
+            var target = GameObject.Find(name);
+            if (target == null)
+            {
+                Host.Print("no object named " + name);
+                return;
+            }
+            target.SendMessage(message, SendMessageOptions.RequireReceiver);
         }
 
         // A scene object the mouse can point at: active, with an enabled collider.

@@ -192,6 +192,19 @@ namespace Example
             Model(logo, 4);
             logo.AddComponent<MeshCollider>();
             logo.AddComponent<supersecret>().dope = dope;
+
+            // the menu's three choices, each loading its level
+            Choice("Play as Manager", -3, "DangerZone");
+            Choice("Play as Worker", 0, "DangerZone_Worker");
+            Choice("Inspection Minigame", 3, "Inspection");
+        }
+
+        static void Choice(string name, float x, string level)
+        {
+            var choice = Obj(name, null, new Vector3(x, -1, 0));
+            Model(choice, 2);
+            choice.AddComponent<MeshCollider>();
+            choice.AddComponent<LevelChoice>().level = level;
         }
 
         // ------------------------------------------------------------------ Inspection

@@ -139,9 +139,10 @@ namespace Tests
 
             var ask = Session.Section(s.Run("click StatusBar/HelpButton", "click QuitButton", "screen"), "GenericPopup");
             Assert.Contains("Title: Quit Game", ask);
-            s.Run("click CancelButton");
+            // the click on Cancel, outside the help menu, closes it
+            Assert.DoesNotContain("QuitButton", s.Run("click CancelButton", "screen"));
             Assert.Equal("DangerZone", Application.loadedLevelName);
-            s.Run("drag 0 0", "click StatusBar/HelpButton", "click QuitButton", "click OKButton");
+            s.Run("click StatusBar/HelpButton", "click QuitButton", "click OKButton");
             Assert.Equal("MainMenu", Application.loadedLevelName);
         }
 
@@ -186,8 +187,8 @@ namespace Tests
         {
             var s = new Session("DangerZone").SkipIntro();
             Assert.DoesNotContain("PreviewMinigame", s.Screen());
-            s.Game.EnableDebug();
-            var screen = Session.Section(s.Run("frames 1", "screen"), "StatusBar");
+            Assert.Contains("no object named Nowhere", s.Run("send Nowhere EnableDebug"));
+            var screen = Session.Section(s.Run("send Game EnableDebug", "screen"), "StatusBar");
             Assert.Contains("SDSMinigame1: SDS Minigame", screen);
             Assert.Contains("PreviewMinigame: Minigame 1", screen);
             Assert.Contains("PreviewMinigame2: Minigame 2", screen);

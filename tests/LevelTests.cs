@@ -252,6 +252,15 @@ namespace Tests
             screen = s.Run("load MainMenu", "screen");
             Assert.Contains("[MainMenuIntro]", screen);
             Assert.DoesNotContain("[Disclaimer]", screen);
+
+            // a choice shows the loading popup, and its level loads before the next frame
+            Session.Object("Play as Manager").SendMessage("OnMouseUpAsButton", SendMessageOptions.RequireReceiver);
+            Assert.True(Session.Find<LoadingPopup>().GetComponent<UserInterface>().enabled);
+            s.Run("frames 1");
+            Assert.Equal("DangerZone", Application.loadedLevelName);
+            s.Run("load MainMenu", "pick Play as Worker");
+            Assert.Equal("DangerZone_Worker", Application.loadedLevelName);
+            Assert.Contains("[Minigame]", s.Run("load MainMenu", "pick Inspection Minigame", "screen"));
         }
 
         [Fact]

@@ -108,6 +108,11 @@ namespace UnityEngine
             Host.pendingLevel = index;
         }
 
+        public static void LoadLevel(string name)
+        {
+            LoadLevel(Host.levels.FindIndex(l => l.Key == name));
+        }
+
         public static float GetStreamProgressForLevel(string levelName)
         {
             return Host.levels.Exists(l => l.Key == levelName) ? 1 : 0;
