@@ -355,8 +355,8 @@ namespace Example
                 CashSavedPerEnergyPerTurn = 0,
                 CashPerEnergy = 10,
                 MaxTurns = 6,
-                CashGoal = 1000000,
-                MinimumCash = -100000,
+                CashGoal = 2500,
+                MinimumCash = -1000,
                 BasicActionEnergyCost = 2,
                 EngagementCap = 100,
                 EngagementFromInvolveAction = 5,
@@ -374,6 +374,8 @@ namespace Example
                 EngagementPenaltyTier2 = 15,
                 VoluntaryInvolvementChance = 0.3f,
                 FirstIncidentTurn = 2,
+                ManagementLowAP = 3,
+                ManagementHighAP = 8,
                 IncidentInvestigationCosts = new[] { 1, 2, 3 },
                 MaxIncidentsPerTurn = 1,
                 TalkActionCost = 1,
@@ -389,8 +391,10 @@ namespace Example
 
         /// <summary>
         /// The plant's tutorial: a welcome that hides the End Week button, a click on the press (the camera
-        /// pans there), a step that waits for hours spent and shows the button again, one that waits for a
-        /// fix to be applied, and one that waits for nine hazards found.
+        /// pans there before the step shows), a step that waits for hours spent and shows the button again,
+        /// a look around (the player may pan; zooming in refreshes the step), one that opens the hazard log
+        /// and goes on when a heading is clicked, closing the log, one that waits for a fix to be applied,
+        /// one that goes on when a popup's OK is clicked, and one that waits for nine hazards found.
         /// </summary>
         static TutorialStep PlantTutorial(Transform parent, GameObject statusBar, GameObject actionBar,
             GameObject hazardLog, GameObject press)
@@ -404,10 +408,11 @@ namespace Example
                 "Click the stamping press to see what you can do with it.");
             clickPress.HasContinue = false;
             clickPress.ObjectToClick = press;
-            // the camera pans to the stamping area as the step shows
+            // the camera pans to the stamping area, and the step shows once it is there
             var toStamping = clickPress.gameObject.AddComponent<CameraPan>();
             toStamping.X = -5.6f;
             toStamping.Y = 4.2f;
+            clickPress.ActivationDelay = 0.4f;
 
             var spend = Step(parent, "Step 3 Hours",
                 "Each action costs hours. When your hours are spent, end the week to earn cash and see what happened.");
@@ -416,20 +421,47 @@ namespace Example
             spend.WidgetsReferenced = Refs(Ref(statusBar, "EndTurnButton"));
             spend.RelativePosition = TutorialOrientation.Below;
 
-            var fix = Step(parent, "Step 4 Fix",
-                "Well done: that hazard is fixed for a while. Keep looking with the tools on the left.");
-            fix.ActivateOnMitigationClose = true;
-            fix.WidgetsReferenced = Refs(Ref(actionBar, "ToggleBar"));
-            fix.RelativePosition = TutorialOrientation.Right;
+            var look = Step(parent, "Step 4 Look",
+                "Drag the view to look around your plant, and click + to zoom in.");
+            look.AllowMovement = true;
+            look.RefreshWidgets = Refs(Ref(statusBar, "ZoomInButton"));
+            look.WidgetsReferenced = Refs(Ref(statusBar, "ZoomInButton"));
+            look.RelativePosition = TutorialOrientation.Below;
 
-            var found = Step(parent, "Step 5 Found",
+            var log = Step(parent, "Step 5 Log",
+                "The hazards you find go to the hazard log. Click Severity to sort them by the harm they can do. "
+                + "Then open the log, select a hazard and apply a control to fix it.");
+            log.HasContinue = false;
+            log.WidgetsClickedBefore = Refs(Ref(hazardLog, "LogToggle"));
+            log.WidgetsClickedAfter = Refs(Ref(hazardLog, "LogToggle"));
+            log.WidgetsAllowed = Refs(Ref(hazardLog, "SeverityHeading"));
+            log.AllowedWidgetsContinue = true;
+            log.WidgetsReferenced = Refs(Ref(hazardLog, "SeverityHeading"));
+            log.RelativePosition = TutorialOrientation.Above;
+
+            var fix = Step(parent, "Step 6 Fix",
+                "Well done: that hazard is fixed for a while.");
+            fix.ActivateOnMitigationClose = true;
+
+            var keepLooking = Step(parent, "Step 7 Keep Looking",
+                "Keep looking with the tools on the left. When an action finds nothing new, a popup tells you so: "
+                + "click its OK to go on.");
+            keepLooking.HasContinue = false;
+            keepLooking.ContinueOnPopupOK = true;
+            keepLooking.WidgetsReferenced = Refs(Ref(actionBar, "ToggleBar"));
+            keepLooking.RelativePosition = TutorialOrientation.Right;
+
+            var found = Step(parent, "Step 8 Found",
                 "You have found most of the plant's hazards. Fix the worst ones before they hurt someone.");
             found.ActivateOnHazardReveals = true;
 
             welcome.NextStep = clickPress;
             clickPress.NextStep = spend;
-            spend.NextStep = fix;
-            fix.NextStep = found;
+            spend.NextStep = look;
+            look.NextStep = log;
+            log.NextStep = fix;
+            fix.NextStep = keepLooking;
+            keepLooking.NextStep = found;
             return welcome;
         }
 

@@ -41,7 +41,7 @@ namespace Tests
             s.Game.Config.MaxTurns = 2;
             s.Run("click EndTurnButton", "click NextTurnButton", "click EndTurnButton");
             var over = s.Screen();
-            Assert.Contains("Message: You have finished all 2 Weeks.", Session.Section(over, "GenericPopup"));
+            Assert.Contains("Message: The game is over: it lasts 2 Weeks, and ends sooner", Session.Section(over, "GenericPopup"));
             Assert.DoesNotContain("EndTurnButton", over);
             var results = Session.Section(s.Run("click OKButton", "screen"), "GameResults");
             Assert.Contains("Frame: Game Over: 2 Week Complete", results);
@@ -87,16 +87,38 @@ namespace Tests
             Assert.Contains("Text: Each action costs hours", Session.Section(screen, "TutorialPanel"));
             Assert.Contains("EndTurnButton: End Week 1", Session.Section(screen, "StatusBar"));
 
+            // the player may pan during this step, and zooming in refreshes it
+            screen = s.Run("click Continue", "click CloseButton", "click CancelButton", "screen");
+            Assert.Contains("Text: Drag the view", Session.Section(screen, "TutorialPanel"));
+            Assert.Contains("camera pan: -3.35, 4.2", s.Run("drag 3 0"));
+            screen = s.Run("click (Button)", "screen");
+            Assert.Contains("ZoomOutButton: -", screen);
+            Assert.Contains("Text: Drag the view", Session.Section(screen, "TutorialPanel"));
+
+            // the log opens before the step, sorting it by severity goes on, and it closes after
+            screen = s.Run("click Continue", "screen");
+            Assert.Contains("Text: The hazards you find", Session.Section(screen, "TutorialPanel"));
+            Assert.Contains("LogToggle: Hazard Log [x]", screen);
+            screen = s.Run("click (Button)", "screen");
+            Assert.Contains("SeveritySortArrow [ ]", screen);
+            Assert.Contains("LogToggle: Hazard Log [ ]", screen);
+            Assert.DoesNotContain("Text:", Session.Section(screen, "TutorialPanel"));
+
             // a step waits for the mitigation popup to close
-            s.Run("click Continue", "click CloseButton", "click CancelButton", "click LogToggle",
-                "click EntrySelector[0]", "click MitigationOption[0]");
+            s.Run("click LogToggle", "click EntrySelector[0]", "click MitigationOption[0]");
             Assert.DoesNotContain("Text:", Session.Section(s.Screen(), "TutorialPanel"));
             Assert.Contains("Text: Well done", Session.Section(s.Run("click CloseButton", "screen"), "TutorialPanel"));
+
+            // a step goes on when a popup's OK is clicked
+            screen = s.Run("click Continue", "pick stamping\\press", "click InspectButton", "screen");
+            Assert.Contains("Title: Nothing New Found", screen);
+            Assert.Contains("Text: Keep looking", Session.Section(screen, "TutorialPanel"));
+            Assert.DoesNotContain("Text:", Session.Section(s.Run("click OKButton", "screen"), "TutorialPanel"));
 
             // the last waits for nine hazards found (over the weeks: here with the hours for it at once),
             // and the discovery popup closing
             s.Game.Player.Energy = 40;
-            s.Run("click Continue", "click LogToggle", "click CollectInfoToggle", "click OSHADataToggle", "click CloseButton");
+            s.Run("click CancelButton", "click LogToggle", "click CollectInfoToggle", "click OSHADataToggle", "click CloseButton");
             foreach (var item in new[] { "ReportsToggle", "MSDSToggle", "ManualsToggle", "IncidentsToggle" })
             {
                 s.Run("click " + item);
@@ -180,6 +202,13 @@ namespace Tests
             {
                 Assert.Contains("log: Simulation game " + n + ": 6 turns, cash ", log);
             }
+
+            // below zero, controls that cost nothing are still applied
+            s.Game.Config.StartingCash = -5000;
+            s.Game.Config.MinimumCash = -10000;
+            log = s.Run("click DevButton", "frames 40");
+            Assert.Contains("log: Simulation game 3: 6 turns, cash -", log);
+            Assert.DoesNotContain(", 0 hazards fixed", log);
         }
 
         [Fact]
@@ -217,12 +246,14 @@ namespace Tests
             config.MaxTurns = 0;
             Assert.False(game.Over);
 
-            // ending a week below the floor ends the game at once
+            // ending a week below the plant's floor ends the game at once, and the text holds for that end
             config.MaxTurns = 6;
-            config.MinimumCash = 2000;
+            game.Player.Cash = -1700;
             s.Run("click EndTurnButton");
-            Assert.Equal(1600, game.Player.Cash);
-            Assert.Contains("Title: Game Over", Session.Section(s.Screen(), "GenericPopup"));
+            Assert.Equal(-1100, game.Player.Cash);
+            var over = Session.Section(s.Screen(), "GenericPopup");
+            Assert.Contains("Title: Game Over", over);
+            Assert.Contains("Message: The game is over: it lasts 6 Weeks, and ends sooner if your cash falls too low", over);
         }
 
         [Fact]
@@ -296,9 +327,15 @@ namespace Tests
             Assert.Equal(3, s.Game.Config.MaxHazardRevealPerAction);
             Assert.False(Tutorial.Active);
 
+            // a delayed step shows once its delay has passed
+            var panel = Session.Find<TutorialPanel>();
+            panel.Show(Session.Object("Step 2 Press").GetComponent<TutorialStep>());
+            Assert.DoesNotContain("Text: Click the stamping press", s.Run("frames 6", "screen"));
+            Assert.Contains("Text: Click the stamping press", s.Run("frames 3", "screen"));
+
             // a step that waits for nine revealed hazards shows once the discovery popup closes
             var game = s.Game;
-            Session.Find<TutorialPanel>().Show(Session.Object("Step 5 Found").GetComponent<TutorialStep>());
+            panel.Show(Session.Object("Step 8 Found").GetComponent<TutorialStep>());
             var press = game.Hazards.First(h => h.Type == Hazard.HazardType.Machine);
             foreach (var h in game.Hazards.Where(h => h != press))
             {

@@ -9,11 +9,13 @@ namespace Tests
 {
     public class TurnTests
     {
-        /// <summary>The plant past its intro, seeded, with no hazard able to cause an incident but those given.</summary>
+        /// <summary>The plant past its intro, seeded, with no hazard able to cause an incident but those given
+        /// (and so no cash goal: with nothing to drain it, the cash would reach it within a few weeks).</summary>
         static Session Plant(params Type[] certain)
         {
             var s = new Session("DangerZone").SkipIntro();
             UnityEngine.Random.seed = 1;
+            s.Game.Config.CashGoal = int.MaxValue;
             foreach (var h in s.Game.Hazards)
             {
                 h.Probability = certain.Contains(h.Type) ? 1 : 0;
@@ -207,9 +209,11 @@ namespace Tests
         {
             var s = Plant();
 
+            // a week with no safety work takes the low branch: management involvement falls
             s.Game.Player.EmployeeEngagement = 25;
             s.Run("click EndTurnButton");
             var screen = s.Screen();
+            Assert.Equal(80, s.Game.Player.ManagementInvolvement);
             Assert.True(s.Game.ManagementFailure);
             Assert.Contains("Title: Management Failure", screen);
             Assert.Contains("ToastTitle[0]: Management Failure", screen);
@@ -228,6 +232,17 @@ namespace Tests
             Assert.False(s.Game.ManagementFailure);
             Assert.Contains("Title: Management Failure Over", screen);
             Assert.DoesNotContain("ToastTitle", screen);
+
+            // a busy week, five actions, takes the high branch: involvement rises, engagement decays by one share
+            s.Run("click OKButton", "click NextTurnButton");
+            foreach (var target in new[] { "receiving", "stamping", "shipping", "stamping\\press", "receiving\\forklift" })
+            {
+                s.Run("pick " + target, "click InspectButton", "click CloseButton", "click CancelButton");
+            }
+            var engagement = s.Game.Player.EmployeeEngagement;
+            s.Run("click EndTurnButton");
+            Assert.Equal(70, s.Game.Player.ManagementInvolvement);
+            Assert.Equal(engagement - s.Game.Config.EngagementDecayPerTurn, s.Game.Player.EmployeeEngagement);
         }
 
         [Fact]

@@ -104,7 +104,7 @@ public class Simulator : MonoBehaviour
     }
 
     /// <summary>
-    /// Fixes the revealed hazards with the cheapest control it can afford.
+    /// Fixes the revealed hazards with the cheapest control it can afford (one that costs nothing, always).
     /// </summary>
     void MitigateHazards()
     {
@@ -112,7 +112,7 @@ public class Simulator : MonoBehaviour
         {
             var control = new[] { h.PPEMitigation, h.AdministrativeMitigation, h.EngineeringMitigation, h.SubstitutionMitigation, h.GenericMitigation }
                 .Where(m => m.Available)
-                .Where(m => m.EnergyCost <= Game.Player.Energy && m.CashCost <= Game.Player.Cash)
+                .Where(m => m.EnergyCost <= Game.Player.Energy && (m.CashCost == 0 || m.CashCost <= Game.Player.Cash))
                 .OrderBy(m => m.CashCost)
                 .ThenBy(m => m.EnergyCost)
                 .FirstOrDefault();
