@@ -14,7 +14,7 @@ namespace Example
     {
         public static void Main(string[] args)
         {
-            Commands.Start(args.Length > 0 ? args[0] : "MainMenu", args.Contains("--editor"));
+            Commands.Start(args.FirstOrDefault(a => a != "--editor") ?? "MainMenu", args.Contains("--editor"));
 
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")

@@ -320,7 +320,7 @@ public class ActionPopup : MonoBehaviour
                         { "Data", PlayerActionType.CollectInfo.GetCost() },
                         {
                             "Investigate",
-                            Game.Incidents.Where(i => i.Active &&
+                            Game.Incidents.Where(i => i.CanBeInvestigated &&
                                                       i.Cause.LinkedSource == currentSource)
                                 .Select(i => i.NextEnergyCost)
                                 .FirstOrDefault()

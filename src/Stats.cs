@@ -55,6 +55,9 @@ Refresh()
 private void
 Graph_Render(Vector2 size)
 {
+	if (Data.Count == 0)
+		return;
+
 	XRange.Min = Data.Min(x => x.x);
 	XRange.Max = Data.Max(x => x.x);
 
@@ -65,8 +68,8 @@ Graph_Render(Vector2 size)
 	Drawing.SetColor(Color.white);
 	Drawing.FillRect(new Rect(0, 0, size.x, size.y));
 
-	Func<float, float> xMap = x => (x - XRange.Min) * (size.x - 2 - LeftMargin) / XRange.Size + LeftMargin;
-	Func<float, float> yMap = y => y * (size.y - 2 - BottomMargin) / YRange.Max + BottomMargin;
+	Func<float, float> xMap = x => (x - XRange.Min) * (size.x - 2 - LeftMargin) / (XRange.Size > 0 ? XRange.Size : 1) + LeftMargin;
+	Func<float, float> yMap = y => y * (size.y - 2 - BottomMargin) / (YRange.Max > 0 ? YRange.Max : 1) + BottomMargin;
 
 	var mapped = Data.OrderBy(v => v.x)
 		.Select(v => new Vector2(xMap(v.x), yMap(v.y)));
@@ -88,7 +91,7 @@ Graph_Render(Vector2 size)
 	Drawing.LineTo(LeftMargin, BottomMargin);
 	Drawing.LineTo(size.x-1, BottomMargin);
 
-	var xJumps = Enumerable.Range(0, (int)((XRange.Size + 1) / XSpacing)).ToList();
+	var xJumps = Enumerable.Range(0, (int)(XRange.Size / XSpacing) + 1).ToList();
 	var yJumps = Enumerable.Range(0, (int)(YRange.Max / YSpacing) + 1).ToList();
 
 	var xAxis = xJumps.Select(i => new Vector2(xMap(i*XSpacing + XRange.Min), BottomMargin)).ToList();
@@ -99,7 +102,10 @@ Graph_Render(Vector2 size)
 
 	// Add labels
 	foreach (var label in labels)
+	{
 		viewport.RemoveChild(label);
+		Destroy(label);
+	}
 
 	labels.Clear();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Crucible.Math;
 using UnityEngine;
 using Xunit;
@@ -333,9 +334,20 @@ namespace Tests
             Assert.DoesNotContain("Text: Click the stamping press", s.Run("frames 6", "screen"));
             Assert.Contains("Text: Click the stamping press", s.Run("frames 3", "screen"));
 
+            // a step that waits for hours spent shows once, however often the hours change after
+            var zoomIn = Session.Object("Step 4 Look").GetComponent<TutorialStep>().RefreshWidgets;
+            var spend = Session.Object("Step 3 Hours").GetComponent<TutorialStep>();
+            spend.RefreshWidgets = zoomIn;
+            panel.Show(spend);
+            s.Game.Player.Energy = 70;
+            s.Game.Player.Energy = 60;
+            Assert.Single(Regex.Matches(Session.Section(s.Run("frames 1", "screen"), "TutorialPanel"), @"\(Button\)"));
+
             // a step that waits for nine revealed hazards shows once the discovery popup closes
             var game = s.Game;
-            panel.Show(Session.Object("Step 8 Found").GetComponent<TutorialStep>());
+            var found = Session.Object("Step 8 Found").GetComponent<TutorialStep>();
+            found.RefreshWidgets = zoomIn;
+            panel.Show(found);
             var press = game.Hazards.First(h => h.Type == Hazard.HazardType.Machine);
             foreach (var h in game.Hazards.Where(h => h != press))
             {
@@ -346,6 +358,24 @@ namespace Tests
             Assert.Equal(9, game.Hazards.Count(h => h.Revealed));
             Assert.DoesNotContain("Text: You have found most", s.Screen());
             Assert.Contains("Text: You have found most", s.Run("click CloseButton", "screen"));
+
+            // shown, it stays shown once: a hazard found again after its fix expired doesn't show it twice
+            press.Revealed = false;
+            s.Run("pick stamping\\press", "click InspectButton", "click CloseButton");
+            Assert.True(press.Revealed);
+            Assert.Single(Regex.Matches(Session.Section(s.Screen(), "TutorialPanel"), @"\(Button\)"));
+
+            // a step that goes on at a popup's OK, moved with the camera and then skipped, goes on no more
+            var keepLooking = Session.Object("Step 7 Keep Looking").GetComponent<TutorialStep>();
+            keepLooking.HasSkip = true;
+            keepLooking.AllowMovement = true;
+            panel.Show(keepLooking);
+            s.Run("drag 3 0", "click Skip");
+            Assert.False(Session.Find<CameraControl>().ForceActive);
+            game.Player.Energy = 0;
+            screen = s.Run("pick stamping\\press", "click InspectButton", "click OKButton", "screen");
+            Assert.DoesNotContain("[TutorialPanel]", screen);
+            Assert.Equal(3, game.Config.MaxHazardRevealPerAction);
         }
     }
 }

@@ -909,8 +909,8 @@ public class Game : MonoBehaviour
                     if (HazardReportedByEmployee != null && !SimulationMode)
                     {
                         HazardReportedByEmployee(combo.First, combo.Second);
-                        --maxvoluntaryleft;
                     }
+                    --maxvoluntaryleft;
                 }
             }
         }
@@ -1027,29 +1027,29 @@ public class Game : MonoBehaviour
         if(Player.EmployeeEngagement <= Config.EngagementPenaltyTier2)
         {
             hazardProbabilityScale = Config.ManagementScoreTier2Scale;
+            bool alreadyactive = managementFailure;
+            managementFailure = true;
             if (ManagementFailureActivated != null && !SimulationMode)
             {
-                bool alreadyactive = managementFailure;
-                managementFailure = true;
                 ManagementFailureActivated(2, alreadyactive);
             }
         }
         else if (Player.EmployeeEngagement <= Config.EngagementPenaltyTier1)
         {
             hazardProbabilityScale = Config.ManagementScoreTier1Scale;
+            bool alreadyactive = managementFailure;
+            managementFailure = true;
             if (ManagementFailureActivated != null && !SimulationMode)
             {
-                bool alreadyactive = managementFailure;
-                managementFailure = true;
                 ManagementFailureActivated(1, alreadyactive);
             }
         }
         else if(turnLog.StartingEngagement <= Config.EngagementPenaltyTier1)
         {
             hazardProbabilityScale = 1;
+            managementFailure = false;
             if (ManagementFailureDeactivated != null && !SimulationMode)
             {
-                managementFailure = false;
                 ManagementFailureDeactivated();
             }
         }
@@ -1097,17 +1097,17 @@ public class Game : MonoBehaviour
         }
         else if(Player.EmployeeEngagement >= Config.InvolvementBonusThreshold)
         {
+            engagementBonus = true;
             if(InvolvementBonusActivated != null && !SimulationMode)
             {
-                engagementBonus = true;
                 InvolvementBonusActivated();
             }
         }
         else if(turnLog.StartingEngagement >= Config.InvolvementBonusThreshold)
         {
+            engagementBonus = false;
             if(InvolvementBonusDeactivated != null && !SimulationMode)
             {
-                engagementBonus = false;
                 InvolvementBonusDeactivated();
             }
         }

@@ -149,7 +149,7 @@ public class TutorialPanel : MonoBehaviour
 		if(currentStep != null && !onUpdate)
 			ClickWidgets(currentStep.WidgetsClickedAfter);
 
-		if(step.ContinueOnPopupOK)
+		if(step.ContinueOnPopupOK && !onUpdate)
 			GenericPopup.GlobalOKHook += Continue;
 
 		frame.Visible = false;
@@ -165,18 +165,19 @@ public class TutorialPanel : MonoBehaviour
 		TrashHooks();
 		TrashProxies();
 
-		if(step.ActivateOnEnergySpent)
+		if(step.ActivateOnEnergySpent && !onUpdate)
 		{
 			energyWatchdog = (e) =>
 			{
 				if(e <= 75)
 				{
+					TrashHooks();
 					ShowDelayed(step, onUpdate);
 				}
 			};
 			game.Player.EnergyChanged += energyWatchdog;
 		}
-		else if(step.ActivateOnHazardReveals)
+		else if(step.ActivateOnHazardReveals && !onUpdate)
 		{
 			HazardDiscovery hd = GameObjectExtensions.FindObjectOfType<HazardDiscovery>();
 
@@ -184,6 +185,7 @@ public class TutorialPanel : MonoBehaviour
 			{
 				if(game.Hazards.Count(z => z.Revealed && z.Active) >= 9)
 				{
+					TrashHooks();
 					hd.OnNextClose(() =>
 					{
 						ShowDelayed(step, onUpdate);
@@ -192,7 +194,7 @@ public class TutorialPanel : MonoBehaviour
 			};
 			game.HazardRevealed += hazardWatchdog;
 		}
-		else if(step.ActivateOnMitigationClose)
+		else if(step.ActivateOnMitigationClose && !onUpdate)
 		{
 			MitigationPopup mitigationPopup = GameObjectExtensions.FindObjectOfType<MitigationPopup>();
 			mitigationPopup.OnNextClose(() =>
@@ -262,7 +264,8 @@ public class TutorialPanel : MonoBehaviour
 			hiddenWidgets.Remove(widg);
 		}
 
-		ClickWidgets(step.WidgetsClickedBefore);
+		if(!onUpdate)
+			ClickWidgets(step.WidgetsClickedBefore);
 
 		CreateProxies(step.WidgetsAllowed, true);
 		CreateProxies(step.RefreshWidgets, false);
@@ -371,10 +374,15 @@ public class TutorialPanel : MonoBehaviour
 	public void Hide()
 	{
 		if(!Minigame)
+		{
 			game.Config.MaxHazardRevealPerAction = 3;
+			GameObjectExtensions.FindObjectOfType<CameraControl>().ForceActive = false;
+		}
 
 		if(currentStep != null)
 			ClickWidgets(currentStep.WidgetsClickedAfter);
+
+		GenericPopup.GlobalOKHook -= Continue;
 
 		TrashHooks();
 		TrashProxies();

@@ -601,7 +601,7 @@ public class Minigame : MonoBehaviour
             if (missingGoggles2 && missingRespirator2) {
                 image = Resources.Load("UI/Textures/Screens/Screen_Talk_Plain") as Texture;
             } else if (missingGoggles2) {
-                image = Resources.Load("UI/Textures/Screens/Screen_Talk_Plain") as Texture;
+                image = Resources.Load("UI/Textures/Screens/Screen_Talk_Mask") as Texture;
             } else if (missingRespirator2) {
                 image = Resources.Load("UI/Textures/Screens/Screen_Talk_Goggles") as Texture;
             } else if (missingRespirator) {
