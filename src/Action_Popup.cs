@@ -46,10 +46,10 @@ public class ActionPopup : MonoBehaviour
 
         foreach (var binding in bindings)
         {
-            var button = ui.GetWidget<Crucible.UI.Widgets.Button>(binding + "Item");
-            var item = ui.GetWidget<Crucible.UI.Widgets.Button>(binding + "Button");
+            var item = ui.GetWidget<Crucible.UI.Widgets.Button>(binding + "Item");
+            var button = ui.GetWidget<Crucible.UI.Widgets.Button>(binding + "Button");
 
-            button.Clicked += item.Click;
+            item.Clicked += button.Click;
         }
 	}
 

@@ -11,8 +11,8 @@ public class streamingLoaded : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		loadingBar.transform.localScale = new Vector3(0.975f * Application.GetStreamProgressForLevel(level), 16.66667f, 1);
-    float progress1 = 1.0f - Application.GetStreamProgressForLevel(level);
-    float progress2 = Application.GetStreamProgressForLevel(level);
-    loadingBar.GetComponentInChildren<MeshRenderer> ().renderer.material.color = new Color (progress1, progress2, 0, 1);
+    float remaining = 1.0f - Application.GetStreamProgressForLevel(level);
+    float progress = Application.GetStreamProgressForLevel(level);
+    loadingBar.GetComponentInChildren<MeshRenderer> ().renderer.material.color = new Color (remaining, progress, 0, 1);
 	}
 }

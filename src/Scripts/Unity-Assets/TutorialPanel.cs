@@ -247,18 +247,18 @@ public class TutorialPanel : MonoBehaviour
 			frame.Visible = true;
 		});
 
-		foreach(var width in step.WidgetsHidden)
+		foreach(var reference in step.WidgetsHidden)
 		{
-			Crucible.UI.Widget widg = width.Widget;
+			Crucible.UI.Widget widg = reference.Widget;
 			widg.Visible = false;
 
 			if(!hiddenWidgets.Contains(widg))
 				hiddenWidgets.Add(widg);
 		}
 
-		foreach(var width in step.WidgetsRevealed)
+		foreach(var reference in step.WidgetsRevealed)
 		{
-			Crucible.UI.Widget widg = width.Widget;
+			Crucible.UI.Widget widg = reference.Widget;
 			widg.Visible = true;
 
 			hiddenWidgets.Remove(widg);

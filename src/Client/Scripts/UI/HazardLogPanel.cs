@@ -215,28 +215,28 @@ public class HazardLogPanel : MonoBehaviour
                 {
                     var mitItemName = available[i].First;
                     var mit = available[i].Second;
-                    var Super = "[" + i + "]";
-                    var button = ui.GetWidget<Button>("MitigationOption" + Super);
+                    var suffix = "[" + i + "]";
+                    var button = ui.GetWidget<Button>("MitigationOption" + suffix);
                     button.LocalRect = button.LocalRect.WithOffset(0, (button.LocalRect.height + 6) * i);
-                    ui.GetWidget("MitigationType" + Super).Text = mitItemName;
-                    ui.GetWidget("MitigationCashCost" + Super).Text =
+                    ui.GetWidget("MitigationType" + suffix).Text = mitItemName;
+                    ui.GetWidget("MitigationCashCost" + suffix).Text =
                         String.Format("{0:C0}", mit.CashCost);
-                    ui.GetWidget("MitigationAPCost" + Super).Text =
+                    ui.GetWidget("MitigationAPCost" + suffix).Text =
                         Localizer.Translate(String.Format("{0} ${{energy_label}}{1}", mit.EnergyCost,
                         mit.EnergyCost == 1 ? string.Empty : "s"));
-                    ui.GetWidget("MitigationDuration" + Super).Text = String.Format("Lasts {0}-{1} ${{turn_label}}s", Mathf.Max(1, mit.Duration - mit.NegativeDurationVariance), mit.Duration + mit.PositiveDurationVariance);
+                    ui.GetWidget("MitigationDuration" + suffix).Text = String.Format("Lasts {0}-{1} ${{turn_label}}s", Mathf.Max(1, mit.Duration - mit.NegativeDurationVariance), mit.Duration + mit.PositiveDurationVariance);
 
                     if (onlyGeneric)
                     {
-                        ui.GetWidget("ApplyText" + Super).Text = string.Empty;
+                        ui.GetWidget("ApplyText" + suffix).Text = string.Empty;
                         ui.GetWidget("HintText").Text = "Click the button below if you want to fix this hazard now.";
-                        ui.GetWidget("ControlsText" + Super).Text = string.Empty;
+                        ui.GetWidget("ControlsText" + suffix).Text = string.Empty;
                     }
                     else
                     {
-                        ui.GetWidget("ApplyText" + Super).Text = "Apply";
+                        ui.GetWidget("ApplyText" + suffix).Text = "Apply";
                         ui.GetWidget("HintText").Text = "Apply a type of control below to fix this hazard.";
-                        ui.GetWidget("ControlsText" + Super).Text = "Controls";
+                        ui.GetWidget("ControlsText" + suffix).Text = "Controls";
                     }
 
                     button.Clicked += () =>

@@ -132,12 +132,12 @@ public class Minigame : MonoBehaviour
 		// keep at most one hazard that changes the model state
 		while(realHazards.Count(x =>  (x.gameObject.GetComponent<SequenceState> () != null)) > 1)
 		{
-			var unsequencedContions = conditions.Except (realHazards).Where(x => x.gameObject.GetComponent<SequenceState> () == null);
+			var unsequencedConditions = conditions.Except (realHazards).Where(x => x.gameObject.GetComponent<SequenceState> () == null);
 			var temphazards = realHazards.ToList ();
 			temphazards.RemoveAt (temphazards.FindIndex(x => (x.gameObject.GetComponent<SequenceState> () != null)));
-			if(unsequencedContions.Count () > 0 && UnityEngine.Random.value < 0.5f)
+			if(unsequencedConditions.Count () > 0 && UnityEngine.Random.value < 0.5f)
 			{
-				temphazards.Add (unsequencedContions.First ());
+				temphazards.Add (unsequencedConditions.First ());
 			}
 			realHazards = temphazards.ToArray ();
 		}
@@ -565,7 +565,7 @@ public class Minigame : MonoBehaviour
                 // just respirator
                 image = Resources.Load("UI/Textures/Screens/Screen_Talk_Mask") as Texture;
             } else if (missingMask && missingRespirator) {
-                // just gosggles
+                // just goggles
                 image = Resources.Load("UI/Textures/Screens/Screen_Talk_Goggles") as Texture;
             } else if (missingMask) {
                 // goggles and respirator
@@ -592,21 +592,21 @@ public class Minigame : MonoBehaviour
         } else if (LevelId == "Patient Lift") {
             image = Resources.Load("UI/Textures/Screens/Screen_Talk_Lift") as Texture;
         } else {
-            bool missingGoggles = conditions.Where(x => x.gameObject.name == "Missing Goggles").Count() > 0;
-            bool missingRespirator = conditions.Where(x => x.gameObject.name == "No Respirator").Count() > 0;
+            bool hasGogglesCondition = conditions.Where(x => x.gameObject.name == "Missing Goggles").Count() > 0;
+            bool hasRespiratorCondition = conditions.Where(x => x.gameObject.name == "No Respirator").Count() > 0;
 
-            bool missingGoggles2 = hazards.Where(x => x.gameObject.name == "Missing Goggles").Count() > 0;
-            bool missingRespirator2 = hazards.Where(x => x.gameObject.name == "No Respirator").Count() > 0;
+            bool missingGoggles = hazards.Where(x => x.gameObject.name == "Missing Goggles").Count() > 0;
+            bool missingRespirator = hazards.Where(x => x.gameObject.name == "No Respirator").Count() > 0;
 
-            if (missingGoggles2 && missingRespirator2) {
+            if (missingGoggles && missingRespirator) {
                 image = Resources.Load("UI/Textures/Screens/Screen_Talk_Plain") as Texture;
-            } else if (missingGoggles2) {
-                image = Resources.Load("UI/Textures/Screens/Screen_Talk_Mask") as Texture;
-            } else if (missingRespirator2) {
-                image = Resources.Load("UI/Textures/Screens/Screen_Talk_Goggles") as Texture;
-            } else if (missingRespirator) {
-                image = Resources.Load("UI/Textures/Screens/Screen_Talk_Goggles_Mask") as Texture;
             } else if (missingGoggles) {
+                image = Resources.Load("UI/Textures/Screens/Screen_Talk_Mask") as Texture;
+            } else if (missingRespirator) {
+                image = Resources.Load("UI/Textures/Screens/Screen_Talk_Goggles") as Texture;
+            } else if (hasRespiratorCondition) {
+                image = Resources.Load("UI/Textures/Screens/Screen_Talk_Goggles_Mask") as Texture;
+            } else if (hasGogglesCondition) {
                 image = Resources.Load("UI/Textures/Screens/Screen_Talk_Goggles") as Texture;
             } else {
                 image = Resources.Load("UI/Textures/Screens/Screen_Talk_Plain") as Texture;
