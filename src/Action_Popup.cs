@@ -93,8 +93,6 @@ public class ActionPopup : MonoBehaviour
         {
             if (Game.Config.PlayAsWorker)
             {
-                var riskRating = new[] { "Low", "Medium", "High" };
-
                 Populate(new []
                          {
                              new Pair("Talk", employee.TimesTalked.ToString()),
@@ -204,9 +202,7 @@ public class ActionPopup : MonoBehaviour
         }
 
 
-        long start = DateTime.Now.Ticks;
         EnableButtons(buttons);
-        long time = DateTime.Now.Ticks - start;
 
         #region Text
 

@@ -135,7 +135,7 @@ public class CameraControl : MonoBehaviour
 
     public void PanTo(float x, float y, float t)
     {
-        Task task = new Task(DoPan(new Vector2(x, y), t));
+        new Task(DoPan(new Vector2(x, y), t));
     }
 
     IEnumerator DoPan(Vector2 x1, float t1)
@@ -162,17 +162,17 @@ public class CameraControl : MonoBehaviour
 
     public void ZoomIn(float duration = 0.5f)
     {
-        Task task = new Task(TransitionZoom(27.7f, duration));
+        new Task(TransitionZoom(27.7f, duration));
     }
 
     public void ZoomIn(float distance, float duration)
     {
-        Task task = new Task(TransitionZoom(distance, duration));
+        new Task(TransitionZoom(distance, duration));
     }
 
     public void ZoomOut()
     {
-        Task task = new Task(TransitionZoom(45f, 0.5f));
+        new Task(TransitionZoom(45f, 0.5f));
     }
 
     IEnumerator TransitionZoom(float depth, float duration)

@@ -411,7 +411,7 @@ public class Game : MonoBehaviour
         {
             return
                 (float)((HazardsMitigated.Count() * 2) + (HazardsIdentified.Except(HazardsMitigated).Count())) /
-                (float)(Hazards.Count(h => h.Active) * 2);
+                (Hazards.Count(h => h.Active) * 2);
         }
     }
 
@@ -421,7 +421,7 @@ public class Game : MonoBehaviour
     /// <value>The safety culture.</value>
     public float SafetyCulture
     {
-        get { return (float)Player.EmployeeEngagement / (float)Config.EnergyBonusThreshold; }
+        get { return (float)Player.EmployeeEngagement / Config.EnergyBonusThreshold; }
     }
 
     public bool ManagementFailure

@@ -417,13 +417,12 @@ public class TutorialPanel : MonoBehaviour
 
 					Button b = w as Button;
 					Toggle t = w as Toggle;
-					var ac = allowContinue;
 
 					if(b != null)
 						button.Clicked += () => {
 							b.Click();
 
-							if(currentStep.AllowedWidgetsContinue && ac)
+							if(currentStep.AllowedWidgetsContinue && allowContinue)
 								Continue();
 							else
 								Show(currentStep, true);
@@ -433,7 +432,7 @@ public class TutorialPanel : MonoBehaviour
 						button.Clicked += () => {
 							t.Click();
 
-							if(currentStep.AllowedWidgetsContinue && ac)
+							if(currentStep.AllowedWidgetsContinue && allowContinue)
 								Continue();
 							else
 								Show(currentStep, true);

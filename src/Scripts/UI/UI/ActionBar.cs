@@ -79,11 +79,10 @@ using UnityEngine;
 				int xindex = i;
 				toggle.Changed += delegate (bool state)
 				{
-					Toggle t = toggle;
 					if (state)
 					{
 						BeginIncidentInvestigation(incident, delegate{
-							t.Visible = false;
+							toggle.Visible = false;
 						});
 						for (int j = 0; j < incidents.Length; j++)
 						{

@@ -110,7 +110,7 @@ public class Minigame : MonoBehaviour
     public void Start()
     {
 		// the checklist always holds 10 entries.
-		var checklistSize = (int)10;
+		var checklistSize = 10;
 
 		// designer configured hazards
 		var designerMaxHazards = this.MaxHazards;
