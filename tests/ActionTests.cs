@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// J2 acting on workplace objects, J3 collecting information, J4 the hazard log; the rules of
+    /// Acting on workplace objects, collecting information, the hazard log; the rules of
     /// hazard reveals and of mitigation.
     /// </summary>
     public class ActionTests
@@ -30,7 +30,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_PickingAnObjectOffersActionsThatSpendHoursAndRevealHazards()
+        public void PickingAnObjectOffersActionsThatSpendHoursAndRevealHazards()
         {
             var s = new Session("DangerZone").SkipIntro();
             var player = s.Game.Player;
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_EachInformationSourceRevealsItsOwnHazards()
+        public void EachInformationSourceRevealsItsOwnHazards()
         {
             var s = new Session("DangerZone").SkipIntro();
             s.Game.Player.Energy = 100;
@@ -127,7 +127,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_HazardLogSortsListsControlsAndAppliesThem()
+        public void HazardLogSortsListsControlsAndAppliesThem()
         {
             var s = new Session("DangerZone").SkipIntro();
             var frame = Session.Object("HazardLogPanel").GetComponent<UserInterface>().GetWidget("Frame");

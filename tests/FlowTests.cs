@@ -23,7 +23,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_SummaryShowsCountsAndGraphAndGameOverOffersReplayAndQuit()
+        public void SummaryShowsCountsAndGraphAndGameOverOffersReplayAndQuit()
         {
             var s = Calm();
             s.Run("pick stamping\\press", "click InspectButton", "click CloseButton", "click CancelButton",
@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J10_IntroPagesThenTheTutorialStepByStep()
+        public void IntroPagesThenTheTutorialStepByStep()
         {
             var s = new Session("DangerZone");
             Assert.Contains("Frame: Welcome to the Plant", s.Screen());
@@ -141,7 +141,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J11_HelpMenuOffersHelpTipsToolsManualAndQuit()
+        public void HelpMenuOffersHelpTipsToolsManualAndQuit()
         {
             var s = new Session("DangerZone").SkipIntro();
             var menu = Session.Section(s.Run("click StatusBar/HelpButton", "screen"), "StatusBar");
@@ -170,7 +170,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_CameraDragsKeysZoomsAndPansToAPoint()
+        public void CameraDragsKeysZoomsAndPansToAPoint()
         {
             var s = new Session("DangerZone").SkipIntro();
             var camera = Session.Object("Main Camera").GetComponent<Camera>();
@@ -192,7 +192,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J13_DevButtonInTheEditorPlaysWholeGamesAndLogsThem()
+        public void DevButtonInTheEditorPlaysWholeGamesAndLogsThem()
         {
             Assert.DoesNotContain("DevButton", new Session("DangerZone").SkipIntro().Screen());
 
@@ -213,7 +213,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_EnableDebugShowsTheDebugButtons()
+        public void EnableDebugShowsTheDebugButtons()
         {
             var s = new Session("DangerZone").SkipIntro();
             Assert.DoesNotContain("PreviewMinigame", s.Screen());

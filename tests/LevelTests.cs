@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_WorkerPlaysOneAreaUntilTheHoursRunOut()
+        public void WorkerPlaysOneAreaUntilTheHoursRunOut()
         {
             var s = new Session("DangerZone_Worker");
             var area = s.Game.PlayAsWorkerArea;
@@ -119,7 +119,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_InspectObserveTalkThenReviewTheChecklist()
+        public void InspectObserveTalkThenReviewTheChecklist()
         {
             ResetStatic<Minigame>("tutorialShown");
             var s = new Session("Inspection");
@@ -231,7 +231,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_MainMenuIntroDisclaimerOnceLoadingBarAndSecret()
+        public void MainMenuIntroDisclaimerOnceLoadingBarAndSecret()
         {
             ResetStatic<Disclaimer>("_disclaimerShown");
             var s = new Session("MainMenu");
@@ -264,7 +264,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J18_StateStackTransitionAndPopupQueue()
+        public void StateStackTransitionAndPopupQueue()
         {
             var s = new Session("DangerZone").SkipIntro();
 

@@ -6,7 +6,7 @@ namespace Tests
     public class PlantTests
     {
         [Fact]
-        public void J1_StartingAScenarioShowsTurnOneCashAndHours()
+        public void StartingAScenarioShowsTurnOneCashAndHours()
         {
             var s = new Session("DangerZone");
             var screen = s.Screen();

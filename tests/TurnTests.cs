@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_EndingATurnShowsTheReportThenTheIncidentAndWorkerReports()
+        public void EndingATurnShowsTheReportThenTheIncidentAndWorkerReports()
         {
             var s = Plant(Type.Ergonomic);
             s.Game.Config.VoluntaryInvolvementChance = 1;
@@ -72,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_InvestigatingAnIncidentFromTheActionBarAndThePopup()
+        public void InvestigatingAnIncidentFromTheActionBarAndThePopup()
         {
             var s = Plant(Type.Ergonomic);
             NextTurn(s, 50, 50);
@@ -111,7 +111,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_ConvertingHoursGivesCashAtTheConfiguredRate()
+        public void ConvertingHoursGivesCashAtTheConfiguredRate()
         {
             var s = Plant();
             s.Game.Config.CashPerEnergy = 25;
@@ -136,7 +136,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_DrawersListThisTurnsFixesAndIncidentCostsAndSlide()
+        public void DrawersListThisTurnsFixesAndIncidentCostsAndSlide()
         {
             var s = Plant(Type.Ergonomic);
             s.Game.RevealHazard(Find(s, Type.Fire));
