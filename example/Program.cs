@@ -351,9 +351,9 @@ namespace Example
         // Presses the mouse where no widget is, moves it by (dx, dy) for one frame, and lets go.
         static void Drag(float dx, float dy)
         {
-            var free = Enumerable.Range(1, 15).SelectMany(i => Enumerable.Range(1, 15).Select(j =>
+            var grid = Enumerable.Range(1, 15).SelectMany(i => Enumerable.Range(1, 15).Select(j =>
                 new Vector2(i * UnityEngine.Screen.width / 16f, j * UnityEngine.Screen.height / 16f)));
-            foreach (var p in free)
+            foreach (var p in grid)
             {
                 Host.SetMousePosition(p);
                 if (!UserInterface.ContainsMouse())

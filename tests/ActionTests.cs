@@ -150,8 +150,8 @@ namespace Tests
             s.Run("click ExposureHeading");
             Assert.Equal("Machine", Rows(s.Screen()).Last());
 
-            var noise = System.Array.IndexOf(Rows(s.Screen()), "Noise");
-            s.Run("click EntrySelector[" + noise + "]");
+            var noiseRow = System.Array.IndexOf(Rows(s.Screen()), "Noise");
+            s.Run("click EntrySelector[" + noiseRow + "]");
             var log = Session.Section(s.Screen(), "HazardLogPanel");
             Assert.Contains("MitigationType[0]: PPE", log);
             Assert.Contains("MitigationCashCost[0]: $50", log);

@@ -348,8 +348,8 @@ namespace Tests
             var found = Session.Object("Step 8 Found").GetComponent<TutorialStep>();
             found.RefreshWidgets = zoomIn;
             panel.Show(found);
-            var press = game.Hazards.First(h => h.Type == Hazard.HazardType.Machine);
-            foreach (var h in game.Hazards.Where(h => h != press))
+            var unguarded = game.Hazards.First(h => h.Type == Hazard.HazardType.Machine);
+            foreach (var h in game.Hazards.Where(h => h != unguarded))
             {
                 game.RevealHazard(h);
             }
@@ -360,9 +360,9 @@ namespace Tests
             Assert.Contains("Text: You have found most", s.Run("click CloseButton", "screen"));
 
             // shown, it stays shown once: a hazard found again after its fix expired doesn't show it twice
-            press.Revealed = false;
+            unguarded.Revealed = false;
             s.Run("pick stamping\\press", "click InspectButton", "click CloseButton");
-            Assert.True(press.Revealed);
+            Assert.True(unguarded.Revealed);
             Assert.Single(Regex.Matches(Session.Section(s.Screen(), "TutorialPanel"), @"\(Button\)"));
 
             // a step that goes on at a popup's OK, moved with the camera and then skipped, goes on no more

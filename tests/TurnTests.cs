@@ -310,10 +310,10 @@ namespace Tests
                 if (e.name.EndsWith("operator")) presser = e;
                 if (e.name.EndsWith("packer")) packer = e;
             }
-            // scores (severity x exposure of the area's hazards): packer 6, driver 13, operator 16
+            // scores (severity x exposure of the area's hazards): packer 7, driver 13, operator 16
             Assert.Equal(new float[] { 0, 0, 1 }, new[] { packer.RiskRating, driver.RiskRating, presser.RiskRating });
 
-            // a worker with no hazards makes four scores (0, 6, 13, 16): the thirds move up
+            // a worker with no hazards makes four scores (0, 7, 13, 16): the thirds move up
             var welder = new GameObject("annex\\welder");
             welder.transform.parent = s.Game.Environment.transform;
             welder.AddComponent<Employee>();

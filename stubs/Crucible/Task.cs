@@ -1,5 +1,5 @@
 // Replacement for the maker's UI framework Crucible (not public), written from its callers:
-// Crucible.Task runs a coroutine on the frame loop, on a hidden runner object of the current level.
+// Crucible.Task runs a coroutine on the frame loop, on a runner object of the current level.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -112,7 +112,7 @@ namespace Crucible
         }
     }
 
-    /// <summary>The behaviour on the hidden "Crucible.Tasks" object that runs the tasks of a level.</summary>
+    /// <summary>The behaviour on the "Crucible.Tasks" object that runs the tasks of a level.</summary>
     internal class TaskRunner : MonoBehaviour
     {
         private static TaskRunner current;

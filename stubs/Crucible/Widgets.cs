@@ -492,7 +492,7 @@ namespace Crucible.UI.Widgets
     {
         private Rect viewRect;
 
-        /// <summary>The scrolled content's rect (children are laid out in it; never scrolled here).</summary>
+        /// <summary>The scrolled content's rect (kept for the callers; nothing here lays out or scrolls by it).</summary>
         public Rect ViewRect
         {
             get { return viewRect; }

@@ -185,17 +185,17 @@ namespace UnityEngine
                         stack.Pop();
                         continue;
                     }
-                    object y = top.Current;
-                    if (y is IEnumerator nested)
+                    object yielded = top.Current;
+                    if (yielded is IEnumerator nested)
                     {
                         stack.Push(nested);
                         continue;
                     }
-                    if (y is Coroutine other)
+                    if (yielded is Coroutine other)
                     {
                         waitFor = other;
                     }
-                    else if (y is WaitForSeconds wait)
+                    else if (yielded is WaitForSeconds wait)
                     {
                         resumeAt = Time.time + wait.seconds;
                     }

@@ -429,10 +429,10 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                    n.Attach(pair.Value);
-                    map[c] = n;
-                    created.Add(new KeyValuePair<Component, Component>(c, n));
+                    var componentCopy = (Component)Activator.CreateInstance(c.GetType(), true);
+                    componentCopy.Attach(pair.Value);
+                    map[c] = componentCopy;
+                    created.Add(new KeyValuePair<Component, Component>(c, componentCopy));
                 }
             }
             foreach (var pair in created)

@@ -78,11 +78,11 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b)
         {
-            bool la = IsAlive(a);
-            bool lb = IsAlive(b);
-            if (!la || !lb)
+            bool aliveA = IsAlive(a);
+            bool aliveB = IsAlive(b);
+            if (!aliveA || !aliveB)
             {
-                return la == lb;
+                return aliveA == aliveB;
             }
             return ReferenceEquals(a, b);
         }
