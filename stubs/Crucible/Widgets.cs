@@ -490,14 +490,8 @@ namespace Crucible.UI.Widgets
 
     public class ScrollView : Widget
     {
-        private Rect viewRect;
-
         /// <summary>The scrolled content's rect (kept for the callers; nothing here lays out or scrolls by it).</summary>
-        public Rect ViewRect
-        {
-            get { return viewRect; }
-            set { viewRect = value; }
-        }
+        public Rect ViewRect { get; set; }
     }
 
     public class HorizontalSlider : Widget
